@@ -1,0 +1,9 @@
+namespace TELREBEX.Base.Models
+{
+    /// <summary>
+    /// Empty class with no members.
+    /// </summary>
+    class TheDepot
+    {
+    }
+}

@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace TELREBEX.Base.Views.Finance
+{
+    /// <summary>
+    /// IndemnityPage.xaml 的交互逻辑
+    /// </summary>
+    public partial class IndemnityPage : Page
+    {
+        /// <summary>
+        /// InitializeComponent loads the XAML markup; elements exist only after this call.
+        /// </summary>
+        public IndemnityPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,39 @@
+using System.Windows;
+using System.Windows.Controls;
+using Common.Model;
+using Common.Models;
+using Common.ViewModels;
+using Common.Service;
+using Common;
+using TELREBEX.Base.Model;
+using Microsoft.Win32;
+using Common.Utils;
+using Microsoft.Practices.Prism.Commands;
+using TELREBEX.Base.Views.Shared;
+using Common.Classes;
+using TELREBEX.Base.Service;
+using Newtonsoft.Json;
+
+namespace TELREBEX.Base.Views.Operate
+{
+    /// <summary>
+    /// OrderWeighedPage.xaml 的交互逻辑
+    /// </summary>
+    public partial class OrderWeighedPage : Page
+    {
+        #region 变量
+
+        #endregion
+        #region 构造
+        /// <summary>
+        /// InitializeComponent creates the weighed-order page's controls from XAML, so it must come
+        /// before anything that reads them.
+        /// </summary>
+        public OrderWeighedPage()
+        {
+            InitializeComponent();           
+        }
+        #endregion
+
+    }
+}

@@ -1,0 +1,19 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace TELREBEX.Base.Views.Service
+{
+    /// <summary>
+    /// OverseasWarehouseOrderDetailWindow.xaml 的交互逻辑
+    /// </summary>
+    public partial class OverseasWarehouseOrderDetailWindow : Window
+    {
+        /// <summary>
+        /// Detail window for a single overseas-warehouse order.
+        /// </summary>
+        public OverseasWarehouseOrderDetailWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}
