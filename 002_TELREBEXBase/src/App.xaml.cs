@@ -1,8 +1,3 @@
-using TELREBEX.Base.Include.Utils;
-using TELREBEX.Base.Include.DataAccess;
-using TELREBEX.Base.Include.Extends;
-using TELREBEX.Base.Include.UI.MainWindow;
-using TELREBEX.Base.Include.Utils;
 using TELREBEX.Base.Utils;
 using System.Net.Sockets;
 using System.Windows;

@@ -4,7 +4,6 @@ using System.Linq;
 using Common;
 using Common.Models;
 using Common.Utils;
-using TELREBEX.Base.Include.DataAccess;
 using TELREBEX.Base.Models;
 
 namespace TELREBEX.Base.Data

@@ -5,13 +5,12 @@ using System.Windows;
 using Common;
 using Common.Models;
 using Common.Config;
-using PluginAPI.Runtime;
 
 namespace TELREBEX.Base.Include
 {
     public class DataAccess
     {
-        public static DataRequest DataRequest { get; set; }
+        public static Common.DataRequest DataRequest { get; set; }
     }
 
     public partial class NumberLabel : System.Windows.Controls.Label

@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using System.Collections.Generic;
 using TELREBEX.Base.Data;
 using TELREBEX.Base.Utils;
-using TELREBEX.Base.Include.DataAccess;
 using TELREBEX.Base.Views.WIN;
 using Common.Utils;
 

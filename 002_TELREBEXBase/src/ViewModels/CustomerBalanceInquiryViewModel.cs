@@ -15,7 +15,6 @@ using TELREBEX.Base.Data;
 using TELREBEX.Base.Utils;
 using Newtonsoft.Json.Linq;
 using Common.Export;
-using TELREBEX.Base.Include.DataAccess;
 using TELREBEX.Base.Views.WIN;
 using TELREBEX.Base.Views.Customer;
 using TELREBEX.Base.ViewModel.Customer;

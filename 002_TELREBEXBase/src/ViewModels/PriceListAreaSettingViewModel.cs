@@ -4,7 +4,6 @@ using Common.Utils;
 using Common.Views;
 using TELREBEX.Base.Data;
 using TELREBEX.Base.Include.Controls.Grid;
-using TELREBEX.Base.Include.DataAccess;
 using TELREBEX.Base.Models;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;

@@ -7,7 +7,6 @@ using System.Windows;
 using Common;
 using Common.Utils;
 using TELREBEX.Base.Data;
-using TELREBEX.Base.Include.DataAccess;
 using TELREBEX.Base.Models;
 using TELREBEX.Base.Views.FC;
 using TELREBEX.Base.Views.Sys;

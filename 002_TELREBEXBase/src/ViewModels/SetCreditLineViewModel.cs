@@ -7,7 +7,6 @@ using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
 using Common.Utils;
 using TELREBEX.Base.Utils;
-using TELREBEX.Base.Include.DataAccess;
 using TELREBEX.Base.Data;
 using Newtonsoft.Json;
 

@@ -1,6 +1,5 @@
 using Common;
 using Common.Utils;
-using TELREBEX.Base.Include.DataAccess;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
 using Newtonsoft.Json;

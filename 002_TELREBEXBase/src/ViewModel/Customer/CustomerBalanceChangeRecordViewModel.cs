@@ -1,7 +1,6 @@
 using Common;
 using Common.Utils;
 using TELREBEX.Base.Data;
-using TELREBEX.Base.Include.DataAccess;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
 using Newtonsoft.Json;

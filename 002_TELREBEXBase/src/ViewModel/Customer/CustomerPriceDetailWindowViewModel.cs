@@ -1,5 +1,4 @@
 using TELREBEX.Base.Data;
-using TELREBEX.Base.Include.DataAccess;
 using TELREBEX.Base.Include.DataAccessInc;
 using TELREBEX.Base.Include.Infrastructure;
 using TELREBEX.Base.Include.Util;

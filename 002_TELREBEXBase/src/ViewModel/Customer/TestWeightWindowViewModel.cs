@@ -1,5 +1,4 @@
 using TELREBEX.Base.Views.WIN;
-using TELREBEX.Base.Include.DataAccess;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
 using System;

@@ -6,7 +6,6 @@ using System.Text;
 using System.Windows;
 using Common.Utils;
 using TELREBEX.Base.Data;
-using TELREBEX.Base.Include.DataAccess;
 using TELREBEX.Base.Models;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;

@@ -4,7 +4,6 @@ using Common.Model;
 using Common.Utils;
 using TELREBEX.Base.Data;
 using TELREBEX.Base.Include;
-using TELREBEX.Base.Include.DataAccess;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
 using Newtonsoft.Json;

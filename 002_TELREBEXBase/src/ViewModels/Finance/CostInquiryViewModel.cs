@@ -10,7 +10,6 @@ using Common;
 using Common.Model;
 using Common.Utils;
 using TELREBEX.Base.Include;
-using TELREBEX.Base.Include.DataAccess;
 using TELREBEX.Base.Models;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Regions;

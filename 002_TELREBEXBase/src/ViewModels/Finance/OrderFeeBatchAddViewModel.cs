@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Text;
-using TELREBEX.Base.Include.DataAccess;
 using Common.Utils;
 using Common.Export ;
 using TELREBEX.Base.Models;

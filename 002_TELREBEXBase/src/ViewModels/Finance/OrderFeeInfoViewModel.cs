@@ -11,7 +11,6 @@ using Common;
 using System.Windows;
 using Common.Utils;
 using TELREBEX.Base.Models;
-using TELREBEX.Base.Include.DataAccess;
 
 namespace TELREBEX.Base.ViewModels.Finance
 {

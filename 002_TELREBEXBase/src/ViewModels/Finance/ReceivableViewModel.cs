@@ -11,7 +11,6 @@ using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
 using Newtonsoft.Json;
 using TELREBEX.Base.Data;
-using TELREBEX.Base.Include.DataAccess;
 using Common;
 
 #endregion

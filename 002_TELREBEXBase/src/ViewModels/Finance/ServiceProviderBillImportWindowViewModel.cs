@@ -7,7 +7,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
-using TELREBEX.Base.Include.DataAccess;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;

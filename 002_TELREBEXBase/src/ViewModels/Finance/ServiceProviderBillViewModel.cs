@@ -3,7 +3,6 @@ using Common.Export;
 using Common.Utils;
 using TELREBEX.Base.Data;
 using TELREBEX.Base.Include;
-using TELREBEX.Base.Include.DataAccess;
 using TELREBEX.Base.Include.PlugInSystem;
 using TELREBEX.Base.Include.PlugInSystems;
 using TELREBEX.Base.Include.PlugInSystems.Menu;

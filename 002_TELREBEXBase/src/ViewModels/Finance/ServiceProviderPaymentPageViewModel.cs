@@ -8,7 +8,6 @@ using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
 using Newtonsoft.Json;
 using TELREBEX.Base.Views.Finance;
-using TELREBEX.Base.Include.DataAccess;
 using TELREBEX.Base.Data;
 
 namespace TELREBEX.Base.ViewModels.Finance

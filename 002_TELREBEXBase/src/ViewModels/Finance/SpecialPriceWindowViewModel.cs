@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using TELREBEX.Base.Data;
-using TELREBEX.Base.Include.DataAccess;
 
 namespace TELREBEX.Base.ViewModels.Finance
 {

@@ -3,7 +3,6 @@ using Common.Ext.Models;
 using Common.Model;
 using Common.Utils;
 using TELREBEX.Base.Data;
-using TELREBEX.Base.Include.DataAccess;
 using TELREBEX.Base.Models;
 using TELREBEX.Base.ViewModels.WIN;
 using TELREBEX.Base.Views.Finance;

@@ -1,6 +1,5 @@
 using Common.Utils;
 using TELREBEX.Base.Data;
-using TELREBEX.Base.Include.DataAccess;
 using TELREBEX.Base.Models;
 using TELREBEX.Base.Views.Operate;
 using TELREBEX.Base.Views.WIN;

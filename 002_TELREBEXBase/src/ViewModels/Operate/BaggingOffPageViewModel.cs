@@ -21,7 +21,6 @@ using Newtonsoft.Json;
 using Microsoft.Win32;
 using System.Drawing.Printing;
 using Common;
-using TELREBEX.Base.Include.DataAccess;
 using TELREBEX.Base.Views.Operate;
 
 namespace TELREBEX.Base.ViewModels.Operate

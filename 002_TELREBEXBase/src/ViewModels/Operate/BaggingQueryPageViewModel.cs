@@ -2,7 +2,6 @@ using Common;
 using Common.Export;
 using Common.Utils;
 using TELREBEX.Base.Data;
-using TELREBEX.Base.Include.DataAccess;
 using TELREBEX.Base.Models;
 using TELREBEX.Base.Views.WIN;
 using Microsoft.Practices.Prism.Commands;

@@ -1,7 +1,6 @@
 using Common.Export;
 using Common.Utils;
 using TELREBEX.Base.Data;
-using TELREBEX.Base.Include.DataAccess;
 using TELREBEX.Base.Models;
 using TELREBEX.Base.Models.Settings;
 using TELREBEX.Base.Utils;

@@ -8,7 +8,6 @@ using Common.Utils;
 using Common.Views;
 using Common;
 using Microsoft.Practices.Prism.ViewModel;
-using TELREBEX.Base.Include.DataAccess;
 using Common.Models;
 using TELREBEX.Base.Data;
 using TELREBEX.Base.Views.Operate;

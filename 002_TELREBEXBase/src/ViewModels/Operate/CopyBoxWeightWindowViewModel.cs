@@ -8,7 +8,6 @@ using TELREBEX.Base.ViewModels.Inbound.Packing;
 using Common;
 using Common.UIs.Windows;
 using TELREBEX.Base.Data;
-using TELREBEX.Base.Include.DataAccess;
 using Common.Utils;
 using Newtonsoft.Json;
 using TELREBEX.Base.Models.Settings;

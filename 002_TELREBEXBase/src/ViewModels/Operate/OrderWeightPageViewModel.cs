@@ -1,5 +1,4 @@
 using Common.Utils;
-using TELREBEX.Base.Include.DataAccess;
 using TELREBEX.Base.Models;
 using TELREBEX.Base.Models.Settings;
 using TELREBEX.Base.Utils;

@@ -3,7 +3,7 @@ namespace TELREBEX.Base.ViewModels.Operate
     using Common;
     using Common.Utils;
     using TELREBEX.Base.Data;
-    using TELREBEX.Base.Include.DataAccess;
+    using DataRequest = TELREBEX.Base.DataRequest;
     using TELREBEX.Base.Views.Operate;
     using Microsoft.Practices.Prism.Commands;
     using Microsoft.Practices.Prism.ViewModel;

@@ -1,7 +1,6 @@
 using Common;
 using Common.Utils;
 using TELREBEX.Base.Data;
-using TELREBEX.Base.Include.DataAccess;
 using TELREBEX.Base.Models;
 using TELREBEX.Base.Views.Sys;
 using Microsoft.Practices.Prism.Commands;

@@ -1,7 +1,6 @@
 using Common;
 using TELREBEX.Base.Data;
 using TELREBEX.Base.Extension;
-using TELREBEX.Base.Include.DataAccess;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
 using System.Windows;

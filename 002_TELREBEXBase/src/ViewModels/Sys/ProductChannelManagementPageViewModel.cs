@@ -2,7 +2,6 @@ using Common;
 using Common.Utils;
 using TELREBEX.Base.Data;
 using TELREBEX.Base.DbModel;
-using TELREBEX.Base.Include.DataAccess;
 using TELREBEX.Base.Models;
 using TELREBEX.Base.Plugins.ViewModels;
 using Microsoft.Practices.Prism.Commands;

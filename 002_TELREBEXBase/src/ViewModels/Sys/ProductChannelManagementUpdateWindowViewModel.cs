@@ -9,13 +9,11 @@ using TELREBEX.Base.Data;
 using TELREBEX.Base.Log;
 using TELREBEX.Base.Models;
 using TELREBEX.Base.Views.Sys;
-using TELREBEX.Base.Include.DataAccess;
 using Common.Views;
 using System.Data;
 using TELREBEX.Base.Properties;
 using Newtonsoft.Json;
 using Common.Utils;
-using DataRequest = TELREBEX.Base.Include.DataAccess.DataRequest;
 
 namespace TELREBEX.Base.ViewModels.Sys
 {

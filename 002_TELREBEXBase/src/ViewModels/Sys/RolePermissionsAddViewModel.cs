@@ -6,7 +6,6 @@ using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
 using System.Windows;
 using TELREBEX.Base.Data;
-using TELREBEX.Base.Include.DataAccess;
 using Newtonsoft.Json;
 using TELREBEX.Base.Models;
 

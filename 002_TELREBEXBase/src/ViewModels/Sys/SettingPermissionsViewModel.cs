@@ -1,5 +1,4 @@
 using TELREBEX.Base.Data;
-using TELREBEX.Base.Include.DataAccess;
 using TELREBEX.Base.Models;
 using TELREBEX.Base.Utils;
 using Microsoft.Practices.Prism.Commands;

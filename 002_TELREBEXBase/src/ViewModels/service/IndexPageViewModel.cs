@@ -7,7 +7,6 @@ using Common.Models;
 using Common.Utils;
 using TELREBEX.Base.Data;
 using TELREBEX.Base.Include;
-using TELREBEX.Base.Include.DataAccess;
 using TELREBEX.Base.Include.Events;
 using TELREBEX.Base.Models;
 using TELREBEX.Base.Utils;

@@ -1,6 +1,5 @@
 using TELREBEX.Base.Data;
 using TELREBEX.Base.Ext;
-using TELREBEX.Base.Include.DataAccess;
 using TELREBEX.Base.Models;
 using TELREBEX.Base.Utils;
 using TELREBEX.Base.Views.WIN;

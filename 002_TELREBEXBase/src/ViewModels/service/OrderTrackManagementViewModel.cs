@@ -8,7 +8,6 @@ using Common.Models;
 using Common.Utils;
 using TELREBEX.Base.Data;
 using TELREBEX.Base.Include;
-using TELREBEX.Base.Include.DataAccess;
 using TELREBEX.Base.Models;
 using TELREBEX.Base.Models.DB;
 using TELREBEX.Base.Utils;

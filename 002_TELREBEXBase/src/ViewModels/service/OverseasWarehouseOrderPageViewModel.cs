@@ -4,7 +4,6 @@ using Common.Models;
 using TELREBEX.Base.Data;
 using TELREBEX.Base.Models;
 using TELREBEX.Base.Utils;
-using TELREBEX.Base.Include.DataAccess;
 using TELREBEX.Base.Views.Service;
 using TELREBEX.Base.Views.WIN;
 using Microsoft.Practices.Prism.Commands;

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using Common.Utils;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.Prism.Commands;
-using TELREBEX.Base.Include.DataAccess;
 using TELREBEX.Base.Data;
 using System.Text.RegularExpressions;
 using TELREBEX.Base.Include;

@@ -1,5 +1,4 @@
 using Common.Utils;
-using TELREBEX.Base.Include.DataAccess;
 using TELREBEX.Base.Models;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;

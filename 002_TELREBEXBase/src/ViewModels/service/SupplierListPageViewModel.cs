@@ -3,7 +3,6 @@ using Common.Model;
 using Common.Utils;
 using TELREBEX.Base.Data;
 using TELREBEX.Base.Include;
-using TELREBEX.Base.Include.DataAccess;
 using TELREBEX.Base.Models;
 using TELREBEX.Base.Views.Service;
 using TELREBEX.Base.Views.WIN;
