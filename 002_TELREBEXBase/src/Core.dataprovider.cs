@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using TELREBEX.Base.Data;
-using TELREBEX.Base.Include.Extends;
-using TELREBEX.Base.Include.Utils;
 using TELREBEX.Base.Models;
 using Common;
 using Common.Models;

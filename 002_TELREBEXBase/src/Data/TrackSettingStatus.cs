@@ -7,11 +7,7 @@ namespace TELREBEX.Base.Data
     using Common.Utils.OtherHelpers;
     using Common.Models;
     using Common.Utils.SimpleHelper;
-    using TELREBEX.Base.Commands;
-    using TELREBEX.Base.Helpers;
-    using TELREBEX.Base.Languages;
     using TELREBEX.Base.Models;
-    using Language = TELREBEX.Base.Languages.Language;
 
     /// <summary>
     ///  下拉框：追踪设置 状态
