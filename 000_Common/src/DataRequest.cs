@@ -43,7 +43,7 @@ namespace Common
 
         public DataTable Query(string sql, DataColumn row, bool log)
         {
-            return Query(sql, null, new[] { row }, log);
+            return Query(sql, null, row == null ? null : new[] { row }, log);
         }
 
         public DataTable Query(string sql, DataColumn[] row, bool log)
@@ -58,7 +58,7 @@ namespace Common
 
         public DataTable Query(string sql, object[] args, DataColumn row, bool log = false)
         {
-            return Query(sql, args, new[] { row }, log);
+            return Query(sql, args, row == null ? null : new[] { row }, log);
         }
 
         public DataTable Query(string sql, object[] args, DataColumn[] row, bool log)
