@@ -1371,7 +1371,7 @@ namespace TELREBEX.Base.ViewModels.service
                 if (CheckInBeginDate != null)
                 {
                     var res = CheckInBeginDate.ToString();
-                    parameters.Add(CheckInBeginDate);
+                    parameters.Add(res);
                     sql += "and trunc(o.STORAGE_DATE) >= to_date(?,'YYYY-MM-DD HH24:MI:SS') ";
                 }
                 if (CheckInEndDate != null)

@@ -9,7 +9,6 @@ using Common.Utils;
 using TELREBEX.Base.Data;
 using TELREBEX.Base.Include;
 using TELREBEX.Base.Models;
-using TELREBEX.Base.Models.DB;
 using TELREBEX.Base.Utils;
 using TELREBEX.Base.Views.Service;
 using TELREBEX.Base.Views.WIN;

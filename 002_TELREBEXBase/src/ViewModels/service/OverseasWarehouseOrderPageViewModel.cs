@@ -1097,7 +1097,7 @@ namespace TELREBEX.Base.ViewModels.service
                 if (CheckInBeginDate != null)
                 {
                     string checkInBegin = CheckInBeginDate.ToString();
-                    parameters.Add(CheckInBeginDate);
+                    parameters.Add(checkInBegin);
                     Builder += "and trunc(o.STORAGE_DATE) >= to_date(?,'YYYY-MM-DD HH24:MI:SS') ";
                 }
                 if (CheckInEndDate != null)

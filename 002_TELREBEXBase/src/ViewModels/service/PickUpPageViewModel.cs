@@ -1,7 +1,6 @@
 using Common;
 using Common.Utils;
 using TELREBEX.Base.Data;
-using TELREBEX.Base.Include.Utils;
 using TELREBEX.Base.Models;
 using TELREBEX.Base.Views.Service;
 using TELREBEX.Base.Views.WIN;

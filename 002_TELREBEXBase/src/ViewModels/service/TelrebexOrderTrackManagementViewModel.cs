@@ -1,10 +1,7 @@
 using TELREBEX.Base.Data;
 using TELREBEX.Base.Include;
 using TELREBEX.Base.Models;
-using TELREBEX.Base.Properties;
 using TELREBEX.Base.Views.Service;
-using TELREBEX.Base.Views.Settings;
-using TELREBEX.Base.Wpf.Windows;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

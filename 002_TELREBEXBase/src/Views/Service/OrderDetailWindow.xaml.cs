@@ -1,4 +1,5 @@
 using System.Windows;
+using TELREBEX.Base.ViewModels.service;
 using System.Windows.Controls;
 using Common.Ext.Models;
 using Newtonsoft.Json;
@@ -13,6 +14,7 @@ namespace TELREBEX.Base.Views.Service
         public OrderDetailWindow()
         {
             InitializeComponent();
+            DataContext = new OrderDetailWindowViewModel();
         }
 
         private void MButton_Click(object sender, RoutedEventArgs e)

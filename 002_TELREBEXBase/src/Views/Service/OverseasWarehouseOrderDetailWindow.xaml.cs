@@ -1,4 +1,5 @@
 using System.Windows;
+using TELREBEX.Base.ViewModels.service;
 using System.Windows.Controls;
 
 namespace TELREBEX.Base.Views.Service
@@ -14,6 +15,7 @@ namespace TELREBEX.Base.Views.Service
         public OverseasWarehouseOrderDetailWindow()
         {
             InitializeComponent();
+            DataContext = new OverseasWarehouseOrderDetailWindowViewModel();
         }
     }
 }

@@ -1,5 +1,3 @@
-using TELREBEX.Base.Model;
-using TELREBEX.Base.Service;
 using Common;
 using Common.Model;
 using Common.Models;
@@ -9,11 +7,8 @@ using Common.ViewModels;
 using System.Windows;
 using System.Windows.Controls;
 using Common.View;
-using Plugins.Interface;
-using Plugins.ViewModel;
 using Microsoft.Win32;
 using System.Net.NetworkInformation;
-using TELREBEX.Base.Views.Shared;
 using Common.Extension;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;

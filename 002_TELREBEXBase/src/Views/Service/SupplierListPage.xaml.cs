@@ -1,8 +1,5 @@
 using Common;
 using Common.Model;
-using TELREBEX.Base.Model;
-using TELREBEX.Base.Service;
-using TELREBEX.Base.Views.Shared;
 using System.Windows;
 using System.Windows.Controls;
 
