@@ -1,7 +1,8 @@
 #!/bin/bash
 # Starts the stand-in backend server (stubs/server) and leaves it running:
 # MariaDB with its files in .data/ (unix socket .data/db.sock and 127.0.0.1:$DB_PORT, default 5306;
-# user telrebex, password telrebex, database telrebex, global sql_mode ORACLE), schema.sql loaded anew
+# user telrebex, password telrebex, database telrebex, global sql_mode ORACLE,NO_BACKSLASH_ESCAPES,
+# lower_case_table_names=1 for the upper-case table names), schema.sql loaded anew
 # (all rows are dropped), and the server built and started on 127.0.0.1:<port> (first argument, default 5080).
 # Running it again restarts the server and reloads the schema; a MariaDB already up is kept. stop.sh stops both.
 set -e
