@@ -138,12 +138,17 @@ static async Task<byte[]> Answer(string connection, string path, string rawUrl, 
 }
 
 // The only changes made to the client's SQL, outside its string literals: the reserved column names
-// KEY and VALUE quoted, LISTAGG(x, sep) WITHIN GROUP (ORDER BY y) and (WMSYS.)WM_CONCAT(x) as GROUP_CONCAT.
+// KEY and VALUE quoted, Oracle's date arithmetic on SYSDATE (SYSDATE - n days, SYSDATE - date in days),
+// a -- comment without a space after it, LISTAGG(x, sep) WITHIN GROUP (ORDER BY y) and (WMSYS.)WM_CONCAT(x)
+// as GROUP_CONCAT.
 static string Rewrite(string sql)
 {
     var literals = new List<string>();
     var s = Regex.Replace(sql, "'(?:[^']|'')*'", m => { literals.Add(m.Value); return "\u0001" + (literals.Count - 1) + "\u0001"; });
     s = Regex.Replace(s, @"(?<![\w`""])(KEY|VALUE)(?![\w`""])", "`$1`", RegexOptions.IgnoreCase);
+    s = Regex.Replace(s, @"\bSYSDATE\s*-\s*(\d+)\b", "SYSDATE - INTERVAL $1 DAY", RegexOptions.IgnoreCase);
+    s = Regex.Replace(s, @"\bSYSDATE\s*-\s*(?!INTERVAL\b)([A-Za-z_][\w.]*)", "TIMESTAMPDIFF(SECOND, $1, SYSDATE) / 86400", RegexOptions.IgnoreCase);
+    s = Regex.Replace(s, @"--(?=\S)", "-- ");
     s = Regex.Replace(s, @"\b(?:WMSYS\s*\.\s*)?WM_CONCAT\s*\(", "GROUP_CONCAT(", RegexOptions.IgnoreCase);
     for (var m = Regex.Match(s, @"\bLISTAGG\s*\(", RegexOptions.IgnoreCase); m.Success;
          m = Regex.Match(s, @"\bLISTAGG\s*\(", RegexOptions.IgnoreCase))
