@@ -1,8 +1,4 @@
 using TELREBEX.Base.Data;
-using TELREBEX.Base.Include.DataAccessInc;
-using TELREBEX.Base.Include.Infrastructure;
-using TELREBEX.Base.Include.Util;
-using TELREBEX.Base.Interface;
 using TELREBEX.Base.Models;
 using TELREBEX.Base.Views.Customer;
 using TELREBEX.Base.Views.WIN;

@@ -10,10 +10,7 @@ using System.Data;
 using System.Text;
 using System.Windows;
 using Common;
-using TELREBEX.Base.Include.ExtendModel.ApiModel;
-using TELREBEX.Base.Views.FM;
 using Common.Model;
-using TELREBEX.Base.Include.ExtendModel;
 
 namespace TELREBEX.Base.ViewModels.Finance
 {

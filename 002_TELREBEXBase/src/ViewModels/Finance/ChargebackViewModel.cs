@@ -13,9 +13,7 @@ using System.ComponentModel;
 using System.Data;
 using System.Windows;
 using System.Linq;
-using TELREBEX.Base.Include.ExtendModel.ApiModel;
 using System.Windows.Controls;
-using TELREBEX.Base.Include.ExtendModel;
 using TELREBEX.Base.Views.WIN;
 
 namespace TELREBEX.Base.ViewModels.Finance
