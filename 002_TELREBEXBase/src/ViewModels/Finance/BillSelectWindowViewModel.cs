@@ -5,7 +5,6 @@ namespace TELREBEX.Base.ViewModels.Finance
     using TELREBEX.Base.Data;
     using DataRequest = TELREBEX.Base.DataRequest;
     using TELREBEX.Base.Views.Finance;
-    using TELREBEX.Base.Views.Operate;
     using Microsoft.Practices.Prism.Commands;
     using Microsoft.Practices.Prism.ViewModel;
     using System;

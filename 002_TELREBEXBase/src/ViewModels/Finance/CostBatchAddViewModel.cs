@@ -1,7 +1,7 @@
+using Common;
 using Common.Export;
 using Common.Utils;
 using TELREBEX.Base.Data;
-using TELREBEX.Base.Include.ExtendModel.ApiModel;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Win32;

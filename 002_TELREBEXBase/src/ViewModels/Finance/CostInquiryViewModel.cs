@@ -12,7 +12,6 @@ using Common.Utils;
 using TELREBEX.Base.Include;
 using TELREBEX.Base.Models;
 using Microsoft.Practices.Prism.Commands;
-using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism.ViewModel;
 using System.Text.RegularExpressions;
 using Common.Export;

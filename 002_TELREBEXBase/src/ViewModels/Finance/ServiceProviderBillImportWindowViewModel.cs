@@ -23,8 +23,6 @@ using Microsoft.Win32;
 using Common.Utils.WinDlg;
 using TELREBEX.Base.Models;
 using TELREBEX.Base.Utils;
-using TELREBEX.Base.Views.Bsae;
-using TELREBEX.Base.Views.Common;
 using TELREBEX.Base.Views.Finance;
 
 namespace TELREBEX.Base.ViewModels.Finance

@@ -3,11 +3,6 @@ using Common.Export;
 using Common.Utils;
 using TELREBEX.Base.Data;
 using TELREBEX.Base.Include;
-using TELREBEX.Base.Include.PlugInSystem;
-using TELREBEX.Base.Include.PlugInSystems;
-using TELREBEX.Base.Include.PlugInSystems.Menu;
-using TELREBEX.Base.Include.SystemState;
-using TELREBEX.Base.Resources;
 using TELREBEX.Base.Utils;
 using TELREBEX.Base.ViewModels;
 using TELREBEX.Base.Views;
@@ -21,7 +16,6 @@ using System.ComponentModel;
  using System.Data;
 using System.Linq;
 using System.Windows;
-using TELREBEX.Base.Views.Order;
 using System.Text.RegularExpressions;
 
 namespace TELREBEX.Base.ViewModels.Finance

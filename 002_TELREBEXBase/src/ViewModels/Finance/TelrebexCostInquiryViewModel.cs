@@ -4,7 +4,6 @@ using Common.Model;
 using Common.Utils;
 using TELREBEX.Base.Data;
 using TELREBEX.Base.Models;
-using TELREBEX.Base.ViewModels.WIN;
 using TELREBEX.Base.Views.Finance;
 using TELREBEX.Base.Views.WIN;
 using Microsoft.Practices.Prism.Commands;
