@@ -10,6 +10,12 @@ namespace TELREBEX.Base.Data
     /// </summary>
     public class OrderStatus : CollectionMarkupExtension<IntEntry>
     {
+        /// <summary>
+        /// Status sent with the bagging track. Bagging is a warehouse step like INVENTORY, WEIGHING
+        /// and CHECK_IN (Data.Action), whose tracks all carry 12, so it is 12 too.
+        /// </summary>
+        public const int BAGGING = 12;
+
         public override IList<IntEntry> ProvideValue()
         {
             // The codes are not in numeric order: 10 to 80 in steps come first, then the

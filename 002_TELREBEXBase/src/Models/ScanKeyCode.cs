@@ -10,6 +10,14 @@ namespace TELREBEX.Base.Models
     public class ScanKeyCode
     {
         /// <summary>
+        /// The action numbers ScanKeyCodeUtils.AnalysisScanKeycode returns (constants, so they are not saved).
+        /// </summary>
+        public const int SAVE = 1;
+        public const int PRINTLABEL = 2;
+        public const int BAGGIN = 3;
+        public const int PUSH = 4;
+
+        /// <summary>
         /// A null, empty or whitespace value reads back as "SAVE", so the command can never be
         /// blank. The default is written into the field on first read.
         /// </summary>

@@ -98,7 +98,7 @@ namespace TELREBEX.Base.ViewModels.OM
             set
             {
                 _alphabetlength = value;
-                RaisePropertyChanged("alphabetlength");
+                RaisePropertyChanged("AlphabetLength");
             }
         }
         public string DigitLength

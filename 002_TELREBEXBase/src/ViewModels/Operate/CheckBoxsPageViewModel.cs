@@ -684,6 +684,8 @@ namespace TELREBEX.Base.ViewModels.Operate
                 if ((bool)temp == true)
                 {
                     WaybillNumber = "";
+                    // the confirmed order ends the automatic-add mode of this page
+                    TypeMode = "";
                 }
             }
             catch (Exception e)

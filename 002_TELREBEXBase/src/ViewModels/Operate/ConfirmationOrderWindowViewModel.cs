@@ -11,7 +11,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data;
 using System.Windows;
-using TELREBEX.Base.Service;
 using TELREBEX.Base.Utils;
 
 
@@ -172,12 +171,6 @@ namespace TELREBEX.Base.ViewModels.Operate
                 var result = DataRequest.Post<int?>("/order/clearanceConfirmation", this.OrderId.ToString(), 300000);
                 if (result.Status == "success")
                 {
-                    var checkBoxsWindow = new CheckBoxsPage();
-                    if (this.TypeMode != null)
-                    {
-                        ((CheckBoxsPageViewModel)checkBoxsWindow.DataContext).TypeMode = "";
-                    }
-
                     var orderAutoTracks = DataProvider.LoadOrderAutoTrack(null);
                     if (orderAutoTracks == null)
                     {

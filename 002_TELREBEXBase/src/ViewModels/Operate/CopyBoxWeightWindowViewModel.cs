@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.Prism.Commands;
 using System.Data;
-using TELREBEX.Base.ViewModels.Inbound.Packing;
 using Common;
 using Common.UIs.Windows;
 using TELREBEX.Base.Data;

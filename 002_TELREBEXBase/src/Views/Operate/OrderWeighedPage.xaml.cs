@@ -5,13 +5,10 @@ using Common.Models;
 using Common.ViewModels;
 using Common.Service;
 using Common;
-using TELREBEX.Base.Model;
 using Microsoft.Win32;
 using Common.Utils;
 using Microsoft.Practices.Prism.Commands;
-using TELREBEX.Base.Views.Shared;
 using Common.Classes;
-using TELREBEX.Base.Service;
 using Newtonsoft.Json;
 
 namespace TELREBEX.Base.Views.Operate
