@@ -509,7 +509,7 @@ namespace TELREBEX.Base.ViewModels.service
                 if (Status.HasValue)
                 {
                     parameters.Add(Status);
-                    whereSql += " and p.status in ? ";
+                    whereSql += " and p.status in (?) ";
                 }
                 else
                 {
