@@ -18,7 +18,7 @@ namespace TELREBEX.Base.Utils
     /// NPOI helpers that move Excel sheets to and from DataTables, plus reflection-based conversion
     /// between lists and tables.
     /// </summary>
-    class NPOIHelper
+    static class NPOIHelper
     {
         /// <summary>
         /// excel导入导表格
@@ -228,7 +228,7 @@ namespace TELREBEX.Base.Utils
         /// <typeparam name="T"></typeparam>
         /// <param name="list"></param>
         /// <returns></returns>
-        public static DataTable ToDataTableTow<T>(List<T> list)
+        public static DataTable ToDataTableTow<T>(this List<T> list)
         {
             DataTable dt = new DataTable();
             if (list.Count > 0)
@@ -310,7 +310,7 @@ namespace TELREBEX.Base.Utils
         /// <typeparam name="T"></typeparam>
         /// <param name="dt"></param>
         /// <returns></returns>
-        public static List<T> DataTableToList<T>(DataTable dt, int rowStart) where T : new()
+        public static List<T> DataTableToList<T>(this DataTable dt, int rowStart = 0) where T : new()
         {
             List<T> list = null;
             try

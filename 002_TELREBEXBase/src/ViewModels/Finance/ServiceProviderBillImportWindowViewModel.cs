@@ -961,4 +961,46 @@ namespace TELREBEX.Base.ViewModels.Finance
         }
         #endregion
     }
+
+    /// <summary>
+    /// One line of the imported bill sheet (ServiceProviderBillingDetailsViewModel.DataTable),
+    /// read by DataTableToList; the values stay text and are converted where they are used.
+    /// </summary>
+    internal class SomeData
+    {
+        public string SERVICEPROVIDER_NUMBER { get; set; }
+        public string SERVICEPROVIDER_WEIGHT { get; set; }
+        public string SERVICEPROVIDER_COST { get; set; }
+        public string SERVICEPROVIDER_MEMO { get; set; }
+        public string MEMO { get; set; }
+    }
+
+    /// <summary>
+    /// One matched bill line; ToDataTableTow makes the grid's table from these, so the
+    /// properties are the columns Query builds, in its order.
+    /// </summary>
+    internal class BillData
+    {
+        public bool IsSelected { get; set; }
+        public string WAYBILL_NUM { get; set; }
+        public string TRANSFER_NUM { get; set; }
+        public string REFER_NUM { get; set; }
+        public string TELREBEX_NUM { get; set; }
+        public decimal? WEIGHT { get; set; }
+        public decimal? FEE { get; set; }
+        public decimal? FORECAST_COST { get; set; }
+        public decimal? SERVICEPROVIDER_WEIGHT { get; set; }
+        public decimal SERVICEPROVIDER_COST { get; set; }
+        public decimal? SERVICEPROVIDER_FORECAST_COST { get; set; }
+        public decimal ORIGINAL_AMOUNT { get; set; }
+        public decimal? DIFF_WEIGHT { get; set; }
+        public decimal? DIFF_AMOUNT { get; set; }
+        public string HINT_INFORMATION { get; set; }
+        public string SERVICEPROVIDER_MEMO { get; set; }
+        public string MEMO { get; set; }
+        public int? SERVICEPROVIDER_ID { get; set; }
+        public int? ORDER_ID { get; set; }
+        public int? CLIENT_ID { get; set; }
+        public int? COMPARISON_RESULT { get; set; }
+    }
 }

@@ -778,4 +778,23 @@ namespace TELREBEX.Base.ViewModels.Finance
             }
         }
     }
+
+    /// <summary>
+    /// Body of /serviceProviderBill/update: the bill ids and the payment status
+    /// (t_service_provider_bill.payment_status) to set on them.
+    /// </summary>
+    internal class bh<TIds, TStatus>
+    {
+        public bh(TIds ids, TStatus paymentStatus)
+        {
+            Ids = ids;
+            PaymentStatus = paymentStatus;
+        }
+
+        [JsonProperty("ids")]
+        public TIds Ids { get; private set; }
+
+        [JsonProperty("paymentStatus")]
+        public TStatus PaymentStatus { get; private set; }
+    }
 }

@@ -1358,4 +1358,18 @@ namespace TELREBEX.Base.ViewModels.Finance
             Window.Show();
         }
     }
+
+    /// <summary>
+    /// The number kinds of the NumberType search field, as the twin page writes them as literals.
+    /// </summary>
+    internal enum NumberTypes
+    {
+        WaybillNum = 0,
+        TrackingNum = 1,
+        ALL = 2,
+        ReferNum = 3,
+        TELREBEX = 4,
+        LadingNum = 5,
+        ContainerNum = 6
+    }
 }
