@@ -451,7 +451,7 @@ namespace TELREBEX.Base.ViewModels.Finance
             set
             {
                 this._visible = value;
-                RaisePropertyChanged("visible");
+                RaisePropertyChanged("Visible");
             }
         }
 

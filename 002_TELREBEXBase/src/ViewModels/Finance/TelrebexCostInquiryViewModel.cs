@@ -191,7 +191,7 @@ namespace TELREBEX.Base.ViewModels.Finance
             set
             {
                 _totalWeight = value;
-                this.RaisePropertyChanged("totalWeight");
+                this.RaisePropertyChanged("TotalWeight");
             }
         }
 
@@ -337,7 +337,7 @@ namespace TELREBEX.Base.ViewModels.Finance
             set
             {
                 _visible = value;
-                this.RaisePropertyChanged("visible");
+                this.RaisePropertyChanged("Visible");
             }
         }
 
