@@ -148,7 +148,7 @@ CREATE TABLE t_package_detail (
   create_user VARCHAR(255), modify_user VARCHAR(255)
 );
 
-CREATE TABLE t_cost (order_id BIGINT, amount DECIMAL(20,6));
+CREATE TABLE t_cost (id BIGINT, order_id BIGINT, cost_type VARCHAR(255), amount DECIMAL(20,6));
 
 CREATE TABLE t_payment (tno VARCHAR(255), restime DATETIME);
 
