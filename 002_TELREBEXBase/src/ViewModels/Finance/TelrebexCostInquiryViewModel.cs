@@ -191,7 +191,7 @@ namespace TELREBEX.Base.ViewModels.Finance
             set
             {
                 _totalWeight = value;
-                this.RaisePropertyChanged("totalWeight");
+                this.RaisePropertyChanged("TotalWeight");
             }
         }
 
@@ -337,7 +337,7 @@ namespace TELREBEX.Base.ViewModels.Finance
             set
             {
                 _visible = value;
-                this.RaisePropertyChanged("visible");
+                this.RaisePropertyChanged("Visible");
             }
         }
 
@@ -1357,5 +1357,19 @@ namespace TELREBEX.Base.ViewModels.Finance
             // this screen keeps using.
             Window.Show();
         }
+    }
+
+    /// <summary>
+    /// The number kinds of the NumberType search field, as the twin page writes them as literals.
+    /// </summary>
+    internal enum NumberTypes
+    {
+        WaybillNum = 0,
+        TrackingNum = 1,
+        ALL = 2,
+        ReferNum = 3,
+        TELREBEX = 4,
+        LadingNum = 5,
+        ContainerNum = 6
     }
 }
