@@ -64,9 +64,7 @@ namespace TELREBEX.Base.ViewModels.Finance
             set
             {
                 _totalWeight = value;
-                // The raised name is lower-case "totalWeight", so bindings to TotalWeight are not
-                // notified by this setter.
-                this.RaisePropertyChanged("totalWeight");
+                this.RaisePropertyChanged("TotalWeight");
             }
         }
         private bool _isLoading;

@@ -551,7 +551,7 @@ namespace TELREBEX.Base.ViewModels.Finance
             set
             {
                 _dataStatus = value;
-                RaisePropertyChanged("dataStatus");
+                RaisePropertyChanged("DataStatus");
             }
         }
 

@@ -243,7 +243,7 @@ namespace TELREBEX.Base.ViewModels.Finance
         public string Visible
         {
             get { return _visible; }
-            set { _visible = value; RaisePropertyChanged("visible"); }
+            set { _visible = value; RaisePropertyChanged("Visible"); }
         }
 
         private DataTable _dataList;
@@ -413,7 +413,7 @@ namespace TELREBEX.Base.ViewModels.Finance
             set
             {
                 _dataStatus = value;
-                RaisePropertyChanged("dataStatus");
+                RaisePropertyChanged("DataStatus");
             }
         }
 

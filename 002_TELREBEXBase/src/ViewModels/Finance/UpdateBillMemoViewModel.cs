@@ -66,7 +66,7 @@ namespace TELREBEX.Base.ViewModels.Finance
             try
             {
                 String sql = String.Format(
-                    @"select o.meme3 as memo from t_order o where o.id = {0}",
+                    @"select o.memo3 as memo from t_order o where o.id = {0}",
                     OrderId);
                 Dictionary<String, Object> data = DataRequest.QueryDictionary(sql);
                 // If no row comes back, Memo keeps its previous value.
