@@ -1,0 +1,63 @@
+using System;
+using System.Data;
+using System.Linq;
+using TELREBEX.Base.Data;
+using TELREBEX.Base.Include;
+using TELREBEX.Base.Utils;
+using Xunit;
+
+namespace TELREBEX.Base.Tests
+{
+    /// <summary>
+    /// The customer and fee screens: the parts of their jobs that run without WPF.
+    /// </summary>
+    public class FeeTests
+    {
+        [Fact]
+        public void SettlementModesSavedByTheCreditLineWindowAreTheOnesTheBalanceExportNames()
+        {
+            // the credit line window saves the chosen Value; the balance page's export turns it back into the caption
+            var modes = new BillingMode().ProvideValue();
+
+            Assert.Equal(new[] { "CASH", "DAY", "WEEKLY", "HALF-MONTH", "MONTHLY" }, modes.Select(m => m.Value));
+            Assert.All(modes, m => Assert.Equal(m.Name, ResourceUtils.Enum("BillingMode", m.Value)));
+        }
+
+        [Fact]
+        public void BatchAddFeeTypesAreTheOrderFeeTypeConfigList()
+        {
+            // the fee type box of the batch-add window (Name is both shown and sent as orderFeeType)
+            Server.Execute("delete from t_config where key = ?", "ORDER_FEE_TYPE");
+            Server.Execute("insert into t_config (key, value) values (?, ?)", "ORDER_FEE_TYPE", "Freight,Storage");
+
+            Assert.Equal(new[] { "Freight", "Storage" }, DataProvider.LoadOrderFeeType().Rows.Cast<DataRow>().Select(r => r["Name"]));
+        }
+
+        [Fact]
+        public void ChangedPeriodDueDateCountsWorkingDaysOnly()
+        {
+            // ChangePeriodWindow: new bill date = BillDate + PayDays working days
+            var friday = new DateTime(2026, 12, 11);
+
+            Assert.Equal(new DateTime(2026, 12, 14), Common.Utils.DateUtils.AddWeekdays(friday, 1));
+            Assert.Equal(new DateTime(2026, 12, 18), Common.Utils.DateUtils.AddWeekdays(friday, 5));
+        }
+
+        [Fact]
+        public void ReceivableOfAPayTypeIsFoundOncePerOrder()
+        {
+            // ReceivableWindow's Save/Modify ask IsExist(payType) before posting /fm/orderFee/addReceivable
+            Server.Execute("delete from t_order_fee_receivable where id between 8000 and 8999");
+            Server.Execute("insert into t_order_fee_receivable (id, order_id, pay_type, amount) values (8001, 8001, 1, 10)");
+            var type = typeof(DataProvider).Assembly.GetType("TELREBEX.Base.ViewModels.Finance.ReceivableViewModel");
+            var vm = Activator.CreateInstance(type, true);
+            type.GetProperty("OrderId").SetValue(vm, 8001);
+
+            Func<int?, bool> isExist = payType => (bool)type.GetMethod("IsExist").Invoke(vm, new object[] { payType });
+
+            Assert.True(isExist(1));
+            Assert.False(isExist(0));
+            Assert.False(isExist(null));
+        }
+    }
+}
