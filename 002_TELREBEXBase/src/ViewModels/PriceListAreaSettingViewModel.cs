@@ -3,7 +3,6 @@ using Common.Export;
 using Common.Utils;
 using Common.Views;
 using TELREBEX.Base.Data;
-using TELREBEX.Base.Include.Controls.Grid;
 using TELREBEX.Base.Models;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;

@@ -13,6 +13,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Windows;
+using Action = System.Action;
 
 namespace TELREBEX.Base.ViewModels.FC
 {

@@ -233,9 +233,9 @@ namespace TELREBEX.Base.ViewModels.Sys
                         object t = null;
                         // Keys are looked up in upper case; a missing key gives an empty string
                         // instead of an exception.
-                        CnName = Utils.Converter.Convert<string>(dict.TryGetValue("CNAME", out t) ? dict["CNAME"] : "");
-                        EnName = Utils.Converter.Convert<string>(dict.TryGetValue("ENAME", out t) ? dict["ENAME"] : "");
-                        Code = Utils.Converter.Convert<string>(dict.TryGetValue("CODE", out t) ? dict["CODE"] : "");
+                        CnName = Common.Utils.Converter.Convert<string>(dict.TryGetValue("CNAME", out t) ? dict["CNAME"] : "");
+                        EnName = Common.Utils.Converter.Convert<string>(dict.TryGetValue("ENAME", out t) ? dict["ENAME"] : "");
+                        Code = Common.Utils.Converter.Convert<string>(dict.TryGetValue("CODE", out t) ? dict["CODE"] : "");
                     }
                 }
             }
@@ -246,5 +246,24 @@ namespace TELREBEX.Base.ViewModels.Sys
         }
 
         #endregion
+    }
+
+    /// <summary>
+    /// Body of /country/add and /country/update: one country, named as the t_country columns.
+    /// </summary>
+    class cw<TId, TCname, TEname, TCode>
+    {
+        public cw(TId id, TCname cname, TEname ename, TCode code)
+        {
+            this.id = id;
+            this.cname = cname;
+            this.ename = ename;
+            this.code = code;
+        }
+
+        public TId id { get; }
+        public TCname cname { get; }
+        public TEname ename { get; }
+        public TCode code { get; }
     }
 }

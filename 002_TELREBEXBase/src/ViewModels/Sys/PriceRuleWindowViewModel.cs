@@ -1,6 +1,5 @@
 using Common;
 using TELREBEX.Base.Data;
-using TELREBEX.Base.Extension;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
 using System.Windows;

@@ -1,9 +1,7 @@
 using Common;
 using Common.Utils;
 using TELREBEX.Base.Data;
-using TELREBEX.Base.DbModel;
 using TELREBEX.Base.Models;
-using TELREBEX.Base.Plugins.ViewModels;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
 using Newtonsoft.Json;

@@ -6,12 +6,10 @@ using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
 using System.Windows;
 using TELREBEX.Base.Data;
-using TELREBEX.Base.Log;
 using TELREBEX.Base.Models;
 using TELREBEX.Base.Views.Sys;
 using Common.Views;
 using System.Data;
-using TELREBEX.Base.Properties;
 using Newtonsoft.Json;
 using Common.Utils;
 

@@ -1,4 +1,3 @@
-using TELREBEX.Base.Views.Finance.Bill;
 using TELREBEX.Base.ViewModels.FC;
 using Common.Utils;
 using Microsoft.Practices.Prism.Commands;

@@ -9,7 +9,7 @@ namespace TELREBEX.Base.Views.Sys.SystemSetting
         {
             InitializeComponent();
             // Each page instance gets a fresh view model, so no state outlives the page.
-            DataContext = new ElectronicBalanceViewModel();
+            DataContext = new ScheduleManagementViewModel();
         }
     }
 }
