@@ -251,7 +251,7 @@ namespace TELREBEX.Base.ViewModels.Sys
     /// <summary>
     /// Body of /country/add and /country/update: one country, named as the t_country columns.
     /// </summary>
-    class cw<TId, TCname, TEname, TCode>
+    public class cw<TId, TCname, TEname, TCode>
     {
         public cw(TId id, TCname cname, TEname ename, TCode code)
         {
