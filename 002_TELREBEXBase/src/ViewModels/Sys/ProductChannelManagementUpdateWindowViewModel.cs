@@ -813,10 +813,7 @@ namespace TELREBEX.Base.ViewModels.Sys
                     CreateDate = Converter.Convert<DateTime?>(dict["CREATE_DATE"] == null ? null : dict["CREATE_DATE"]);
                     ModifyDate = Converter.Convert<DateTime?>(dict["MODIFY_DATE"] == null ? null : dict["MODIFY_DATE"]);
                     VolumetricMethod = Converter.Convert<int?>(dict["VOLUMETRIC_METHOD"] == null ? "" : dict["VOLUMETRIC_METHOD"]);
-                    // VolumetricRatio is decimal? but is read through an int? conversion, so a
-                    // stored ratio such as 5.5 arrives here as an integer value, or conversion
-                    // fails, before it is widened back to decimal.
-                    VolumetricRatio = Converter.Convert<int?>(dict["VOLUMETRIC_RATIO"] == null ? "" : dict["VOLUMETRIC_RATIO"]);
+                    VolumetricRatio = Converter.Convert<decimal?>(dict["VOLUMETRIC_RATIO"] == null ? "" : dict["VOLUMETRIC_RATIO"]);
                     VolumetricValidated = Converter.Convert<int?>(dict["VOLUMETRIC_VALIDATED"] == null ? "" : dict["VOLUMETRIC_VALIDATED"]);
                     Insured = Converter.Convert<int?>(dict["INSURED"] == null ? "" : dict["INSURED"]);
                     VolumetricType = Converter.Convert<int?>(dict["VOLUMETRIC_TYPE"] == null ? "" : dict["VOLUMETRIC_TYPE"]);
