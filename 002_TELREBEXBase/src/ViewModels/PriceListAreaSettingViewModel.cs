@@ -215,7 +215,7 @@ namespace TELREBEX.Base.ViewModels
                     {
                         areaId = Common.Utils.Converter.Convert<int?>(row["AREA_ID"]),
                         name = Common.Utils.Converter.Convert<string>(row["NAME"]),
-                        memo = Common.Utils.Converter.Convert<string>(row["STATUS"]),
+                        status = Common.Utils.Converter.Convert<string>(row["STATUS"]),
                         estimatedTime = Common.Utils.Converter.Convert<string>(row["ESTIMATED_TIME"]),
                         weightLimit = Common.Utils.Converter.Convert<decimal?>(row["WEIGHT_LIMIT"]),
                         lengthLimit = Common.Utils.Converter.Convert<decimal?>(row["LENGTH_LIMIT"]),

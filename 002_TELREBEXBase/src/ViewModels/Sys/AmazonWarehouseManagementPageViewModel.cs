@@ -492,7 +492,7 @@ namespace TELREBEX.Base.ViewModels.Sys
 									 select i["ID"].ToString()).ToList();
 				if (list.Count > 0)
 				{
-					if (MessageBox.Show(global::TELREBEX.Base.Data.Language.Get("Lang.ConfirmDeleteSelected", "Lang.Order"), global::TELREBEX.Base.Data.Language.Get("Lang.Title.Hint"), MessageBoxButton.OKCancel, MessageBoxImage.Question) != MessageBoxResult.OK)
+					if (MessageBox.Show(global::TELREBEX.Base.Data.Language.Get("Lang.ConfirmDeleteSelected", "Lang.MainMenuItem.AmazonWarehouse"), global::TELREBEX.Base.Data.Language.Get("Lang.Title.Hint"), MessageBoxButton.OKCancel, MessageBoxImage.Question) != MessageBoxResult.OK)
 					{
 						return;
 					}

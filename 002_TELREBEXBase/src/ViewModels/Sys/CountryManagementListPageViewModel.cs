@@ -339,7 +339,7 @@ namespace TELREBEX.Base.ViewModels.Sys
                 if (deleteNameList.Count > 0)
                 {
                     // Nothing is posted unless the user confirms with OK.
-                    if (MessageBox.Show(Language.Get("Lang.ConfirmDeleteSelected", "Lang.Order"), Language.Get("Lang.Title.Hint"), MessageBoxButton.OKCancel, MessageBoxImage.Question) == MessageBoxResult.OK)
+                    if (MessageBox.Show(Language.Get("Lang.ConfirmDeleteSelected", "Lang.Country"), Language.Get("Lang.Title.Hint"), MessageBoxButton.OKCancel, MessageBoxImage.Question) == MessageBoxResult.OK)
                     {
                         var idList = new List<Int64>();
                         foreach (var item in deleteNameList)

@@ -518,7 +518,7 @@ namespace TELREBEX.Base.ViewModels.Sys
                 if (ids.Count > 0)
                 {
 
-                    if (MessageBox.Show(Language.Get("Lang.ConfirmDeleteSelected", "Lang.Order"), Language.Get("Lang.Title.Hint"), MessageBoxButton.OKCancel, MessageBoxImage.Question) == MessageBoxResult.OK)
+                    if (MessageBox.Show(Language.Get("Lang.ConfirmDeleteSelected", "Lang.MainMenuItem.ProductChannel"), Language.Get("Lang.Title.Hint"), MessageBoxButton.OKCancel, MessageBoxImage.Question) == MessageBoxResult.OK)
                     {
                         List<long> mylist = new List<long>();
                         foreach (string item in ids)
