@@ -1,9 +1,7 @@
 using Common;
 using Common.Utils;
 using TELREBEX.Base.Data;
-using TELREBEX.Base.DbModel;
 using TELREBEX.Base.Models;
-using TELREBEX.Base.Plugins.ViewModels;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
 using Newtonsoft.Json;
@@ -520,7 +518,7 @@ namespace TELREBEX.Base.ViewModels.Sys
                 if (ids.Count > 0)
                 {
 
-                    if (MessageBox.Show(Language.Get("Lang.ConfirmDeleteSelected", "Lang.Order"), Language.Get("Lang.Title.Hint"), MessageBoxButton.OKCancel, MessageBoxImage.Question) == MessageBoxResult.OK)
+                    if (MessageBox.Show(Language.Get("Lang.ConfirmDeleteSelected", "Lang.MainMenuItem.ProductChannel"), Language.Get("Lang.Title.Hint"), MessageBoxButton.OKCancel, MessageBoxImage.Question) == MessageBoxResult.OK)
                     {
                         List<long> mylist = new List<long>();
                         foreach (string item in ids)
