@@ -17,7 +17,8 @@ namespace Common
     /// Client of the backend server: SQL queries with JDBC-style ? parameters (POST /query) and
     /// JSON REST calls (POST to a path), both to URL with the Key and Secret headers.
     /// The DataColumn arguments (row) are added to the returned table, each row holding the
-    /// column's DefaultValue. The trailing bool (log) writes the SQL and its parameters to Trace.
+    /// column's DefaultValue. The trailing bool of Query (log) writes the SQL and its parameters to
+    /// Trace; that of QueryDictionary (keepColumns) keeps the columns, with null values, when there is no row.
     /// </summary>
     public class DataRequest
     {
@@ -88,25 +89,26 @@ namespace Common
             return QueryDictionary(sql, null, false);
         }
 
-        public Dictionary<string, object> QueryDictionary(string sql, bool log)
+        public Dictionary<string, object> QueryDictionary(string sql, bool keepColumns)
         {
-            return QueryDictionary(sql, null, log);
+            return QueryDictionary(sql, null, keepColumns);
         }
 
         /// <summary>
-        /// The first row by column name, DB nulls as null; null when there is no row.
+        /// The first row by column name, DB nulls as null. When there is no row: null, or with
+        /// keepColumns every column with a null value.
         /// </summary>
-        public Dictionary<string, object> QueryDictionary(string sql, object[] args, bool log = false)
+        public Dictionary<string, object> QueryDictionary(string sql, object[] args, bool keepColumns = false)
         {
-            DataTable table = Execute(sql, args, log);
-            if (table.Rows.Count == 0)
+            DataTable table = Execute(sql, args, false);
+            if (table.Rows.Count == 0 && !keepColumns)
             {
                 return null;
             }
             Dictionary<string, object> result = new Dictionary<string, object>();
             foreach (DataColumn column in table.Columns)
             {
-                object value = table.Rows[0][column];
+                object value = table.Rows.Count == 0 ? null : table.Rows[0][column];
                 result[column.ColumnName] = value is DBNull ? null : value;
             }
             return result;

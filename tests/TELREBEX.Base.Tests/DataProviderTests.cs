@@ -49,6 +49,19 @@ namespace TELREBEX.Base.Tests
         }
 
         [Fact]
+        public void ARowThatIsNotThereIsNullOrItsColumnsEmpty()
+        {
+            // the role and bill import forms ask with true and read the missing row's columns as null
+            Server.Connect();
+            const string sql = "select t.id, t.name from t_role t where t.id = ?";
+
+            Assert.Null(DataRequest.QueryDictionary(sql, new object[] { 0 }));
+            var empty = DataRequest.QueryDictionary(sql, new object[] { 0 }, true);
+            Assert.Equal(new[] { "ID", "NAME" }, empty.Keys);
+            Assert.All(empty.Values, Assert.Null);
+        }
+
+        [Fact]
         public void ConnectedServiceProvidersAreAskedOfTheServer()
         {
             Server.Execute("delete from t_rest_call where path = ?", "/data/config/privder/api");

@@ -18,8 +18,8 @@ namespace TELREBEX.Base
         public static DataTable Query(string sql, DataColumn[] row, bool log) => Current.Query(sql, row, log);
         public static DataTable Query(string sql, object[] args, DataColumn row = null, bool log = false) => Current.Query(sql, args, row, log);
         public static DataTable Query(string sql, object[] args, DataColumn[] row, bool log) => Current.Query(sql, args, row, log);
-        public static Dictionary<string, object> QueryDictionary(string sql, bool log = false) => Current.QueryDictionary(sql, log);
-        public static Dictionary<string, object> QueryDictionary(string sql, object[] args, bool log = false) => Current.QueryDictionary(sql, args, log);
+        public static Dictionary<string, object> QueryDictionary(string sql, bool keepColumns = false) => Current.QueryDictionary(sql, keepColumns);
+        public static Dictionary<string, object> QueryDictionary(string sql, object[] args, bool keepColumns = false) => Current.QueryDictionary(sql, args, keepColumns);
         public static List<T> QueryList<T>(string sql, object[] args = null) => Current.QueryList<T>(sql, args);
         public static T QueryOne<T>(string sql, object[] args = null) => Current.QueryOne<T>(sql, args);
         public static Result<T> Post<T>(string path, string json, int timeout = 300000) => Current.Post<T>(path, json, timeout);
