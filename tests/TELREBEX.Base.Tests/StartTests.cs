@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.ComponentModel.Composition.Hosting;
 using System.Linq;
 using PluginAPI;
 using TELREBEX.Base.Include;
@@ -8,6 +9,15 @@ namespace TELREBEX.Base.Tests
 {
     public class StartTests
     {
+        [Fact]
+        public void ThePlugInIsFoundThroughMefByItsExportName()
+        {
+            // MainWindow asks its catalog of this assembly the same way (WPF types cannot be loaded here).
+            var container = new CompositionContainer(new TypeCatalog(typeof(PluginImpl)));
+
+            Assert.IsType<PluginImpl>(container.GetExportedValues<IPlugin>("IPlugin").Single());
+        }
+
         [Fact]
         public void DistinctMenuKeepsTheFirstOfEachNameInOrder()
         {

@@ -5,7 +5,6 @@ using System.Windows;
 using Common.Utils;
 using TELREBEX.Base.Data;
 using TELREBEX.Base.Models.Settings;
-using TELREBEX.Base.Utils;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
 
@@ -18,7 +17,6 @@ namespace TELREBEX.Base.ViewModels.Sys.SystemSetting
     public class TextToSpeechViewModel : NotificationObject
     {
         public DelegateCommand SaveCommand { get; private set; }
-        public DelegateCommand TestCommand { get; private set; }
 
         /// <summary>
         /// The names of the voices installed on this machine.
@@ -30,7 +28,6 @@ namespace TELREBEX.Base.ViewModels.Sys.SystemSetting
         public TextToSpeechViewModel()
         {
             SaveCommand = new DelegateCommand(Save);
-            TestCommand = new DelegateCommand(Test);
             using (var synthesizer = new SpeechSynthesizer())
             {
                 Voices = synthesizer.GetInstalledVoices().Select(v => v.VoiceInfo.Name).ToArray();
@@ -49,14 +46,6 @@ namespace TELREBEX.Base.ViewModels.Sys.SystemSetting
             {
                 MessageBox.Show(ex.Message);
             }
-        }
-
-        /// <summary>
-        /// Speaks the exception prompt with the settings as they stand.
-        /// </summary>
-        private void Test()
-        {
-            Speech.SpeakAsync(Setting, Setting.Exception);
         }
     }
 }
