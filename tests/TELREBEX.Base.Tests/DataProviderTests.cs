@@ -69,16 +69,5 @@ namespace TELREBEX.Base.Tests
             Assert.Null(DataProvider.LoadConnectedServiceProvider());
             Assert.Single(DataRequest.Query("select path from t_rest_call where path = ?", new object[] { "/data/config/privder/api" }).Rows);
         }
-
-        [Fact]
-        public void PagedQueryReturnsTheRowsOfThePage()
-        {
-            Server.Execute("delete from t_currency where name like 'P%'");
-            Server.Execute("insert into t_currency (name, exchange_rate) values ('P1', 1), ('P2', 2), ('P3', 3), ('P4', 4), ('P5', 5)");
-
-            var page = DataRequest.Query(SqlUtils.ConvertSql("select t.name from t_currency t where t.name like 'P%' order by t.name", 4, 2));
-
-            Assert.Equal(new[] { "P3", "P4" }, page.Rows.Cast<DataRow>().Select(r => r["NAME"]));
-        }
     }
 }

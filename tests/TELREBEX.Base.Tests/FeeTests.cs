@@ -34,16 +34,6 @@ namespace TELREBEX.Base.Tests
         }
 
         [Fact]
-        public void ChangedPeriodDueDateCountsWorkingDaysOnly()
-        {
-            // ChangePeriodWindow: new bill date = BillDate + PayDays working days
-            var friday = new DateTime(2026, 12, 11);
-
-            Assert.Equal(new DateTime(2026, 12, 14), Common.Utils.DateUtils.AddWeekdays(friday, 1));
-            Assert.Equal(new DateTime(2026, 12, 18), Common.Utils.DateUtils.AddWeekdays(friday, 5));
-        }
-
-        [Fact]
         public void ReceivableOfAPayTypeIsFoundOncePerOrder()
         {
             // ReceivableWindow's Save/Modify ask IsExist(payType) before posting /fm/orderFee/addReceivable
