@@ -19,6 +19,8 @@ namespace Common
     /// The DataColumn arguments (row) are added to the returned table, each row holding the
     /// column's DefaultValue. The trailing bool of Query (log) writes the SQL and its parameters to
     /// Trace; that of QueryDictionary (keepColumns) keeps the columns, with null values, when there is no row.
+    /// In a returned table, numbers are decimal and dates are text ("yyyy-MM-dd HH:mm:ss"); a null, or "" in a
+    /// column that is not text, written into a row is stored as DBNull.
     /// </summary>
     public class DataRequest
     {
@@ -183,8 +185,15 @@ namespace Common
                 string name = (string)((JObject)column).GetValue("name", StringComparison.OrdinalIgnoreCase);
                 string type = (string)((JObject)column).GetValue("type", StringComparison.OrdinalIgnoreCase);
                 types.Add(type);
-                table.Columns.Add(name, type == "number" ? typeof(decimal) : type == "date" ? typeof(DateTime) : typeof(string));
+                table.Columns.Add(name, type == "number" ? typeof(decimal) : typeof(string));
             }
+            table.ColumnChanging += (sender, e) =>
+            {
+                if (e.ProposedValue == null || (e.Column.DataType != typeof(string) && "".Equals(e.ProposedValue)))
+                {
+                    e.ProposedValue = DBNull.Value;
+                }
+            };
             foreach (JToken row in (JArray)data.GetValue("rows", StringComparison.OrdinalIgnoreCase))
             {
                 JArray cells = (JArray)row;
@@ -199,10 +208,6 @@ namespace Common
                     else if (types[i] == "number")
                     {
                         values[i] = System.Convert.ToDecimal(value, CultureInfo.InvariantCulture);
-                    }
-                    else if (types[i] == "date")
-                    {
-                        values[i] = DateTime.ParseExact(value.ToString(), DateFormat, CultureInfo.InvariantCulture);
                     }
                     else
                     {

@@ -1,4 +1,8 @@
+using System;
+using System.Data;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using TELREBEX.Base.Data;
 using TELREBEX.Base.Models;
 using TELREBEX.Base.Utils;
@@ -33,6 +37,26 @@ namespace TELREBEX.Base.Tests
 
             Assert.Equal(new[] { "DE", "US", "GB" }, des.Select(d => d.Code));
             Assert.Equal("Germany", des[0].Ename);
+        }
+
+        [Fact]
+        public void BaggingAddsAScannedBoxWithoutWeightToTheBagsQueriedBoxes()
+        {
+            Server.Execute("delete from t_package where id between 6000 and 6999");
+            Server.Execute("insert into t_package (id, order_id, weight, boxes) values (6001, 6001, 1.5, 'B1')");
+            // the box scan of BaggingOffPageViewModel: its queried boxes, then the new box with no size yet
+            var type = typeof(DataProvider).Assembly.GetType("TELREBEX.Base.ViewModels.Operate.BaggingOffPageViewModel");
+            var vm = FormatterServices.GetUninitializedObject(type);
+            Invoke(vm, "QueryIsScanBoxNum", 6001L);
+            Invoke(vm, "AddDataTable", null, null, "W6001", 6001L, "P1", "B2", null, null, null, null, "");
+
+            var boxes = (DataTable)type.GetProperty("DataTable").GetValue(vm);
+            Assert.Equal(new object[] { 1.5m, DBNull.Value }, boxes.Rows.Cast<DataRow>().Select(r => r["WEIGHT"]));
+        }
+
+        private static void Invoke(object target, string method, params object[] args)
+        {
+            target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, args);
         }
     }
 }

@@ -73,6 +73,7 @@ namespace TELREBEX.Base.Tests
             var row = sheet.CreateRow(1);
             row.CreateCell(0).SetCellValue("B7001");
             row.CreateCell(1).SetCellValue("W7001");
+            sheet.CreateRow(2).CreateCell(0).SetCellValue("B7002");
             using (var stream = File.Create(file))
             {
                 book.Write(stream);
@@ -89,7 +90,9 @@ namespace TELREBEX.Base.Tests
 
             Assert.Equal("W7001", table.Rows[0]["waybillNum"]);
             Assert.Equal("B7001", table.Rows[0]["BoxNum"]);
-            Assert.Equal(DBNull.Value, table.Rows[0]["Weight"]);
+            Assert.Equal("", table.Rows[0]["Weight"]);
+            // an empty waybill cell reaches the import's "waybill number required" check
+            Assert.Equal("", Converter.Convert<string>(table.Rows[1]["waybillNum"]));
         }
     }
 }
