@@ -1,6 +1,8 @@
 // Stand-in for the TELREBEX backend server, which cannot be had here (see shared/PLAN.md, "The backend
 // server", and notes/wire.md). POST /query runs the client's Oracle SQL for real on MariaDB in
-// sql_mode=ORACLE; every other POST path is only recorded in t_rest_call and answered with success.
+// sql_mode=ORACLE; every other POST path is recorded in t_rest_call and answered with success, except
+// /fm/findPayAccount, answered with the account's balance in t_cache_amount, and the paths whose answer is
+// the backend's own logic (NotBuilt), answered with a failure. A GET answers 404: the stand-in holds no files.
 // Usage: Server <port> [<MySqlConnector connection string>]  (or the connection string in TELREBEX_DB).
 // Listens on 127.0.0.1 only.
 using System.Globalization;
@@ -26,6 +28,12 @@ while (true)
     var ctx = await listener.GetContextAsync();
     _ = Task.Run(async () =>
     {
+        if (ctx.Request.HttpMethod != "POST")
+        {
+            ctx.Response.StatusCode = 404;
+            ctx.Response.Close();
+            return;
+        }
         var body = await new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEndAsync();
         var answer = await Answer(connection, ctx.Request.Url.AbsolutePath, ctx.Request.RawUrl, body);
         ctx.Response.ContentType = "application/json; charset=utf-8";
@@ -37,7 +45,7 @@ while (true)
 
 static async Task<byte[]> Answer(string connection, string path, string rawUrl, string body)
 {
-    string status = "success", message = "";
+    string status = "success", message = "", value = null;
     List<(string Name, string Type)> columns = null;
     var rows = new List<object[]>();
     try
@@ -80,6 +88,19 @@ static async Task<byte[]> Answer(string connection, string path, string rawUrl, 
             cmd.Parameters.Add(new MySqlParameter { Value = rawUrl });
             cmd.Parameters.Add(new MySqlParameter { Value = body });
             await cmd.ExecuteNonQueryAsync();
+            if (path == "/fm/findPayAccount")
+            {
+                using var request = JsonDocument.Parse(body);
+                var account = request.RootElement.GetProperty("payAccount");
+                await using var balance = new MySqlCommand("select nvl(sum(amount), 0) from t_cache_amount where pay_account = ?", db);
+                balance.Parameters.Add(new MySqlParameter { Value = account.ValueKind == JsonValueKind.String ? account.GetString() : account.GetRawText() });
+                value = (Convert.ToDecimal(await balance.ExecuteScalarAsync()) / 1.0000000000000000000000000000m).ToString(CultureInfo.InvariantCulture);
+            }
+            else if (NotBuilt.IsMatch(path))
+            {
+                status = "error";
+                message = "The stand-in server does not build this answer (the backend's own logic): " + path;
+            }
         }
     }
     catch (Exception e)
@@ -95,7 +116,9 @@ static async Task<byte[]> Answer(string connection, string path, string rawUrl, 
         w.WriteStartObject();
         w.WriteString("status", status);
         w.WriteString("message", message);
-        if (columns == null)
+        if (value != null)
+            w.WriteString("data", value);
+        else if (columns == null)
             w.WriteNull("data");
         else
         {
@@ -139,7 +162,8 @@ static async Task<byte[]> Answer(string connection, string path, string rawUrl, 
 
 // The only changes made to the client's SQL, outside its string literals: the reserved column names
 // KEY and VALUE quoted, Oracle's date arithmetic on SYSDATE (SYSDATE - n days, SYSDATE - date in days),
-// a -- comment without a space after it, LISTAGG(x, sep) WITHIN GROUP (ORDER BY y) and (WMSYS.)WM_CONCAT(x)
+// a -- comment without a space after it, a space after a ? that a word follows (?and, which MySqlConnector
+// takes for a named parameter), LISTAGG(x, sep) WITHIN GROUP (ORDER BY y) and (WMSYS.)WM_CONCAT(x)
 // as GROUP_CONCAT.
 static string Rewrite(string sql)
 {
@@ -149,6 +173,7 @@ static string Rewrite(string sql)
     s = Regex.Replace(s, @"\bSYSDATE\s*-\s*(\d+)\b", "SYSDATE - INTERVAL $1 DAY", RegexOptions.IgnoreCase);
     s = Regex.Replace(s, @"\bSYSDATE\s*-\s*(?!INTERVAL\b)([A-Za-z_][\w.]*)", "TIMESTAMPDIFF(SECOND, $1, SYSDATE) / 86400", RegexOptions.IgnoreCase);
     s = Regex.Replace(s, @"--(?=\S)", "-- ");
+    s = Regex.Replace(s, @"\?(?=\w)", "? ");
     s = Regex.Replace(s, @"\b(?:WMSYS\s*\.\s*)?WM_CONCAT\s*\(", "GROUP_CONCAT(", RegexOptions.IgnoreCase);
     for (var m = Regex.Match(s, @"\bLISTAGG\s*\(", RegexOptions.IgnoreCase); m.Success;
          m = Regex.Match(s, @"\bLISTAGG\s*\(", RegexOptions.IgnoreCase))
@@ -180,4 +205,14 @@ static int Close(string s, int open)
         if (s[i] == '(') depth++;
         else if (s[i] == ')' && --depth == 0) return i;
     throw new ArgumentException("unbalanced parentheses");
+}
+
+// The paths whose callers read an answer that is the backend's own logic: files, labels, prices, cost
+// trials, import parsing, waybill number series, the attachment store, the SKU check, the amount to be paid,
+// the JS rule test.
+partial class Program
+{
+    static readonly Regex NotBuilt = new(@"^/(fm/orderFee/(downloadBill|queryBePaidFee|getFunds)|order/(downloadExecl|telrebexDownloadExecl"
+        + @"|downloadPreBoxItem|downloadBoxItem|downloadCustomList|telrebexImportOrder|getWaybillNum|attachment/add)|label"
+        + @"|calculationOrder/price|serviceProviderBill/calculateCost|good/checkSku|client/priceJsTest)(/|$)");
 }

@@ -49,5 +49,20 @@ namespace TELREBEX.Base.Tests
             Assert.False(isExist(0));
             Assert.False(isExist(null));
         }
+
+        [Fact]
+        public void ReceivableShowsTheBalanceOfTheClientsPayAccount()
+        {
+            Server.Execute("delete from t_client_payment where client_id = 8002");
+            Server.Execute("delete from t_cache_amount where pay_account = ?", "P8002");
+            Server.Execute("insert into t_client_payment (client_id, pay_account) values (8002, ?)", "P8002");
+            Server.Execute("insert into t_cache_amount (pay_account, amount) values (?, 12.5)", "P8002");
+            var type = typeof(DataProvider).Assembly.GetType("TELREBEX.Base.ViewModels.Finance.ReceivableViewModel");
+            var vm = Activator.CreateInstance(type, true);
+            type.GetProperty("ClientId").SetValue(vm, 8002);
+
+            // the main wallet's balance, asked of /fm/findPayAccount with the account the client pays from
+            Assert.Equal(12.5m, type.GetMethod("GetRemainAmount").Invoke(vm, new object[] { null }));
+        }
     }
 }
