@@ -30,8 +30,8 @@ namespace TELREBEX.Base.ViewModels.Finance
         public DelegateCommand NumCommand { get; private set; }
 
         /// <summary>
-        /// When true the dialog edits a bill's due date by BillId; when false it recomputes an
-        /// order's due date from BillDate plus PayDays.
+        /// When true (several orders) the dialog sets the due date of the orders in OrderId to
+        /// BillDate; when false it recomputes an order's due date from BillDate plus PayDays.
         /// </summary>
         private bool _isbool;
 
@@ -294,9 +294,9 @@ namespace TELREBEX.Base.ViewModels.Finance
                 }
                 else
                 {
-                    var updateBillDate = new { billId = BillId, billDate = BillDate };
-                    var addFee = new { billId = BillId, type = 1, operateTime = BillDate };
-                    // Only the bill branch rejects an empty date before posting anything.
+                    var updateBillDate = new { orderId = OrderId, billDate = BillDate };
+                    var addFee = new { orderId = OrderId, type = 1, operateTime = BillDate };
+                    // Only the several-orders branch rejects an empty date before posting anything.
                     if (updateBillDate.billDate == null)
                     {
                         MessageBox.Show(Language.Get("Lang.Alert.Select", "Lang.Status.PaymentMethod.2"));

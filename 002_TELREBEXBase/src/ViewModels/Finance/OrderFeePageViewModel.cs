@@ -1313,8 +1313,8 @@ namespace TELREBEX.Base.ViewModels.Finance
                 var query = $"select t.bill_date,\r\n" +
                             $"                                           t.modify_user,\r\n" +
                             $"                                           t.modify_date,\r\n" +
-                            $"                                           t.memo from T_CLIENT_BILL_PROCESSING t where t.type=1 and t.order_id=?";
-                var dt = DataAccess.DataRequest.Query(query, new object[] { orderIds }, new DataColumn[] { DataColumnUtils.IsSelectedDefaultFalse }, true);
+                            $"                                           t.memo from T_CLIENT_BILL_PROCESSING t where t.type=1 and t.order_id in (" + string.Join(",", dataList.Select(i => "?")) + ")";
+                var dt = DataAccess.DataRequest.Query(query, dataList.ToArray<object>(), new DataColumn[] { DataColumnUtils.IsSelectedDefaultFalse }, true);
                 if (dt.Rows.Count > 0)
                 {
                     (wind.DataContext as ChangePeriodWindowViewModel).DataLog = dt;
