@@ -14,7 +14,7 @@ namespace TELREBEX.Base.ViewModels.Finance
 {
     /// <summary>
     /// The cost lines (T_COST) of one order, the cost twin of OrderFeeInfoViewModel. The saved
-    /// lines are shown as they are; lines added here are posted to /fm/cost/add, as the batch add
+    /// lines are shown read-only; lines added here are posted to /fm/cost/add, as the batch add
     /// does.
     /// </summary>
     class CostInfoViewModel : NotificationObject
@@ -65,12 +65,16 @@ namespace TELREBEX.Base.ViewModels.Finance
         }
 
         private DataTable _data;
+        /// <summary>
+        /// The lines; a changed AMOUNT recomputes the total
+        /// </summary>
         public DataTable Data
         {
             get { return _data; }
             set
             {
                 _data = value;
+                _data.ColumnChanged += (sender, e) => { if (e.Column.ColumnName == "AMOUNT") ComputingCosts(); };
                 RaisePropertyChanged("Data");
             }
         }
@@ -106,6 +110,7 @@ namespace TELREBEX.Base.ViewModels.Finance
             DataRow row = Data.NewRow();
             Data.Rows.Add(row);
             Data = Data.DefaultView.ToTable();
+            ComputingCosts();
         }
 
         /// <summary>

@@ -1,4 +1,7 @@
+using System;
+using System.Data;
 using System.Windows;
+using System.Windows.Controls;
 using TELREBEX.Base.ViewModels.Finance;
 
 namespace TELREBEX.Base.Views.Finance
@@ -12,6 +15,14 @@ namespace TELREBEX.Base.Views.Finance
         {
             InitializeComponent();
             DataContext = new CostInfoViewModel();
+        }
+
+        /// <summary>
+        /// Saved lines (with an ID) are read-only: Save posts only the new lines.
+        /// </summary>
+        private void DataGrid_BeginningEdit(object sender, DataGridBeginningEditEventArgs e)
+        {
+            e.Cancel = (e.Row.Item as DataRowView)["ID"] != DBNull.Value;
         }
     }
 }
