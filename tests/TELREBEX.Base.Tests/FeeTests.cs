@@ -49,5 +49,14 @@ namespace TELREBEX.Base.Tests
             Assert.False(isExist(0));
             Assert.False(isExist(null));
         }
+
+        [Fact]
+        public void ChargebackAccountKeysAreTheAccountCodes()
+        {
+            // AddChargebackWindow's Query looks the client's accounts up with these keys as bill_type, and
+            // compares /fm/orderFee/getFunds' TYPE with the same codes (the window model names WPF types)
+            Assert.Equal("WLMS-SEND", Language.Get("Lang.WLMS-SEND"));
+            Assert.Equal("INSURE", Language.Get("Lang.INSURE"));
+        }
     }
 }
