@@ -64,5 +64,14 @@ namespace TELREBEX.Base.Tests
             // the main wallet's balance, asked of /fm/findPayAccount with the account the client pays from
             Assert.Equal(12.5m, type.GetMethod("GetRemainAmount").Invoke(vm, new object[] { null }));
         }
+
+        [Fact]
+        public void ChargebackAccountKeysAreTheAccountCodes()
+        {
+            // AddChargebackWindow's Query looks the client's accounts up with these keys as bill_type, and
+            // compares /fm/orderFee/getFunds' TYPE with the same codes (the window model names WPF types)
+            Assert.Equal("WLMS-SEND", Language.Get("Lang.WLMS-SEND"));
+            Assert.Equal("INSURE", Language.Get("Lang.INSURE"));
+        }
     }
 }
