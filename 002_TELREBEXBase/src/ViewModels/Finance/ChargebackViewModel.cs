@@ -161,7 +161,7 @@ namespace TELREBEX.Base.ViewModels.Finance
                 RaisePropertyChanged("EndDate");
             }
         }
-        private int _pageCount;
+        private int _pageCount = 5000;
 
         public int PageCount
         {

@@ -33,7 +33,7 @@ namespace TELREBEX.Base.ViewModels.Finance
     class CostInquiryViewModel : NotificationObject
     {
 
-        private int _pageCount;
+        private int _pageCount = 5000;
 
         public int PageCount
         {

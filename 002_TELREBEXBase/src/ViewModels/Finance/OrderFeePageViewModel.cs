@@ -65,7 +65,7 @@ namespace TELREBEX.Base.ViewModels.Finance
 
 
 
-        private int _pageCount;
+        private int _pageCount = 5000;
 
         public int PageCount
         {

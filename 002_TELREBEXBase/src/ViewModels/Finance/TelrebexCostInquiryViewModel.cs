@@ -146,7 +146,7 @@ namespace TELREBEX.Base.ViewModels.Finance
         /// <summary>
         /// 页数
         /// </summary>
-        private int _pageCount = 0;
+        private int _pageCount = 5000;
 
 
         public int PageCount

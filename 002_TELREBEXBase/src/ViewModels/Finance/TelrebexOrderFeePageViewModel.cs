@@ -32,7 +32,7 @@ namespace TELREBEX.Base.ViewModels.Finance
     {
         #region =================================================== 2022-10-06 增加的
 
-        private int _pageCount;
+        private int _pageCount = 5000;
 
         public int PageCount
         {

@@ -37,7 +37,7 @@ namespace TELREBEX.Base.ViewModels.service
 {
     public class IndexPageViewModel : NotificationObject
     {
-        private int _pageCount;
+        private int _pageCount = 5000;
 
         public int PageCount
         {

@@ -134,7 +134,7 @@ namespace TELREBEX.Base.ViewModels.service
         #endregion
 
         #region 配置File属性
-        private int _pageCount;
+        private int _pageCount = 5000;
 
         /// <summary>
         /// 配置选中列数目显示

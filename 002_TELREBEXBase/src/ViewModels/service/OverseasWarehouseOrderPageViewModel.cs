@@ -168,7 +168,7 @@ namespace TELREBEX.Base.ViewModels.service
 
             }
         }
-        private int _pageCount;
+        private int _pageCount = 5000;
         public int PageCount
         {
             get

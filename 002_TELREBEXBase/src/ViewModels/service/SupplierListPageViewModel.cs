@@ -100,7 +100,7 @@ namespace TELREBEX.Base.ViewModels.service
             }
         }
 
-        private int _pageCount;
+        private int _pageCount = 5000;
 
         /// <summary>
         ///     是否隐藏“新增”按钮

@@ -44,7 +44,7 @@ namespace TELREBEX.Base.ViewModels.service
         public DelegateCommand RemoveSelectedItemCommand { get; private set; }
         public DelegateCommand KeepSelectedItemCommand { get; private set; }
         public DelegateCommand DesSelectionChangedCommand { get; private set; }
-        private int _pageCount;
+        private int _pageCount = 5000;
         public int PageCount
         {
             get { return _pageCount; }
