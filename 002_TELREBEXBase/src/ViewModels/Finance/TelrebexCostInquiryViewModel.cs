@@ -1195,7 +1195,7 @@ namespace TELREBEX.Base.ViewModels.Finance
                                                                   right join (select sum(cc.amount) other_cost, cc.order_id
                                                                                 from t_cost cc
                                                                                group by cc.order_id) co
-                                                                     on o.id = co.order_id) c) t group by t.waybill_num）ct
+                                                                     on o.id = co.order_id) c) t group by t.waybill_num)ct
                                                                      on ot.waybill_num=ct.waybill_num where 1=1 and ot.order_status!=70  {0}  order by ot.order_id desc", where);
 
                 // If the conversion yields an empty string, nothing is queried and the current
