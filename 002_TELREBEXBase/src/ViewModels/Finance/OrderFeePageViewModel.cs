@@ -1487,7 +1487,7 @@ namespace TELREBEX.Base.ViewModels.Finance
                     if (BeginDate != null)
                     {
 
-                        string BeginDateString = BeginDate == null ? null : BeginDate?.ToString("yyyy-MM-dd HH:mm:ss");
+                        string BeginDateString = BeginDate == null ? null : BeginDate?.ToString("yyyy-MM-dd");
                         parameters.Add(BeginDateString);
                         whereStr += $" and to_char(ot.bill_date,'yyyy-MM-dd')>= ?";
                     }
@@ -1505,7 +1505,7 @@ namespace TELREBEX.Base.ViewModels.Finance
                     if (BeginDate != null)
                     {
 
-                        string BeginDateString = BeginDate == null ? null : BeginDate?.ToString("yyyy-MM-dd HH:mm:ss");
+                        string BeginDateString = BeginDate == null ? null : BeginDate?.ToString("yyyy-MM-dd");
                         parameters.Add(BeginDateString);
                         whereStr += $" and to_char(ot.create_date,'yyyy-MM-dd')>= ?";
                     }
