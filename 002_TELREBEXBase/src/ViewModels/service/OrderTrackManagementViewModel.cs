@@ -1194,7 +1194,7 @@ namespace TELREBEX.Base.ViewModels.service
                     query += " and o.des=?  ";
                 }
 
-                if (!string.IsNullOrEmpty(TrackName) && TrackName != Language.Get("Lang.All"))
+                if (!string.IsNullOrEmpty(TrackName) && TrackName != Language.Get("Lang.None"))
                 {
                     // Only the marker is appended here; the value itself is added after all other
                     // parameters, further down, to keep positional order.
