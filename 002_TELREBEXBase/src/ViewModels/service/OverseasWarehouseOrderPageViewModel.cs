@@ -132,6 +132,8 @@ namespace TELREBEX.Base.ViewModels.service
 
             OrderStatus orderStatus = new OrderStatus { Optional = true };
             DataStatus = orderStatus.ProvideValue();
+            DataDes = new Destination().ProvideValue();
+            SaveDataDes = new Destination().ProvideValue();
 
             //productList
             IList<ExpressModel> productList = new ExpressProduct { Optional = true }.ProvideValue();
