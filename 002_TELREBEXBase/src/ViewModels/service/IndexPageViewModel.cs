@@ -1392,7 +1392,7 @@ namespace TELREBEX.Base.ViewModels.service
                     sql += " and trunc(o.out_date) <= to_date(?,'YYYY-MM-DD HH24:MI:SS') ";
                 }
 
-                if (sql == "")
+                if (sql.Replace(" and ( PC.TYPE = 1 or pc.type is null )", "").Replace("and o.status != 70 ", "") == "")
                 {
                     sql += string.Format(@" AND TRUNC(o.CREATE_DATE)>SYSDATE-30 ");//默认查当月
                 }

@@ -1250,7 +1250,7 @@ namespace TELREBEX.Base.ViewModels.service
                     query += string.Format("and o.manager_name like '%'||?||'%'");
                 }
                 //默认查询30天
-                if (query == "")
+                if (query.Replace("and o.status not in (70,10,11,12)", "").Trim() == "")
                 {
                     query += string.Format(" AND TRUNC(o.CREATE_DATE)>SYSDATE-30 ");
                 }

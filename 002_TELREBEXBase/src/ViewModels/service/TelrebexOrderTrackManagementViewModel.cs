@@ -719,7 +719,7 @@ namespace TELREBEX.Base.ViewModels.service
                     parameters.Add(Managerment);
                     QueryWhere += string.Format("and c.manager_name like ? || '%'");
                 }
-		if (QueryWhere == "")
+		if (QueryWhere.Replace("and o.status not in (70,10,11,12)", "").Trim() == "")
                 {
                     QueryWhere += string.Format(" AND TRUNC(o.CREATE_DATE)>SYSDATE-30 ");
                 }
