@@ -995,7 +995,7 @@ namespace TELREBEX.Base.ViewModels.Finance
                 foreach (var item in isSelectedItems)
                 {
                     TotalFee += Converter.Convert<decimal?>(item["ORDER_AMOUNT"].ToString());
-                    TotalWeight += Converter.Convert<decimal?>(item["SCALE_WEIGHT"].ToString());
+                    TotalWeight += Converter.Convert<decimal?>(item["ACTUAL_WEIGHT"].ToString());
 
                     dataTable.Rows.Add(item.ItemArray);
                 }

@@ -817,7 +817,7 @@ namespace TELREBEX.Base.ViewModels.Finance
                 {
                     dx.Rows.Add(item.ItemArray);
                     TotalFee = TotalFee + Converter.Convert<decimal?>(item["ORDER_AMOUNT"].ToString());
-                    TotalWeight = TotalWeight + Converter.Convert<decimal?>(item["SCALE_WEIGHT"].ToString());
+                    TotalWeight = TotalWeight + Converter.Convert<decimal?>(item["ACTUAL_WEIGHT"].ToString());
                 }
                 TotalCount = dx.Rows.Count;
                 DataList = dx;
