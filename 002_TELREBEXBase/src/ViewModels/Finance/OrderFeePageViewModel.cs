@@ -65,7 +65,7 @@ namespace TELREBEX.Base.ViewModels.Finance
 
 
 
-        private int _pageCount;
+        private int _pageCount = 5000;
 
         public int PageCount
         {
@@ -995,7 +995,7 @@ namespace TELREBEX.Base.ViewModels.Finance
                 foreach (var item in isSelectedItems)
                 {
                     TotalFee += Converter.Convert<decimal?>(item["ORDER_AMOUNT"].ToString());
-                    TotalWeight += Converter.Convert<decimal?>(item["SCALE_WEIGHT"].ToString());
+                    TotalWeight += Converter.Convert<decimal?>(item["ACTUAL_WEIGHT"].ToString());
 
                     dataTable.Rows.Add(item.ItemArray);
                 }
@@ -1487,7 +1487,7 @@ namespace TELREBEX.Base.ViewModels.Finance
                     if (BeginDate != null)
                     {
 
-                        string BeginDateString = BeginDate == null ? null : BeginDate?.ToString("yyyy-MM-dd HH:mm:ss");
+                        string BeginDateString = BeginDate == null ? null : BeginDate?.ToString("yyyy-MM-dd");
                         parameters.Add(BeginDateString);
                         whereStr += $" and to_char(ot.bill_date,'yyyy-MM-dd')>= ?";
                     }
@@ -1505,7 +1505,7 @@ namespace TELREBEX.Base.ViewModels.Finance
                     if (BeginDate != null)
                     {
 
-                        string BeginDateString = BeginDate == null ? null : BeginDate?.ToString("yyyy-MM-dd HH:mm:ss");
+                        string BeginDateString = BeginDate == null ? null : BeginDate?.ToString("yyyy-MM-dd");
                         parameters.Add(BeginDateString);
                         whereStr += $" and to_char(ot.create_date,'yyyy-MM-dd')>= ?";
                     }

@@ -134,7 +134,7 @@ namespace TELREBEX.Base.ViewModels.service
         #endregion
 
         #region 配置File属性
-        private int _pageCount;
+        private int _pageCount = 5000;
 
         /// <summary>
         /// 配置选中列数目显示
@@ -1194,7 +1194,7 @@ namespace TELREBEX.Base.ViewModels.service
                     query += " and o.des=?  ";
                 }
 
-                if (!string.IsNullOrEmpty(TrackName) && TrackName != Language.Get("Lang.All"))
+                if (!string.IsNullOrEmpty(TrackName) && TrackName != Language.Get("Lang.None"))
                 {
                     // Only the marker is appended here; the value itself is added after all other
                     // parameters, further down, to keep positional order.
@@ -1250,7 +1250,7 @@ namespace TELREBEX.Base.ViewModels.service
                     query += string.Format("and o.manager_name like '%'||?||'%'");
                 }
                 //默认查询30天
-                if (query == "")
+                if (query.Replace("and o.status not in (70,10,11,12)", "").Trim() == "")
                 {
                     query += string.Format(" AND TRUNC(o.CREATE_DATE)>SYSDATE-30 ");
                 }

@@ -132,6 +132,8 @@ namespace TELREBEX.Base.ViewModels.service
 
             OrderStatus orderStatus = new OrderStatus { Optional = true };
             DataStatus = orderStatus.ProvideValue();
+            DataDes = new Destination().ProvideValue();
+            SaveDataDes = new Destination().ProvideValue();
 
             //productList
             IList<ExpressModel> productList = new ExpressProduct { Optional = true }.ProvideValue();
@@ -168,7 +170,7 @@ namespace TELREBEX.Base.ViewModels.service
 
             }
         }
-        private int _pageCount;
+        private int _pageCount = 5000;
         public int PageCount
         {
             get

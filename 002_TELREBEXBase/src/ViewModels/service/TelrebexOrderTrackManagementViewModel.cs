@@ -44,7 +44,7 @@ namespace TELREBEX.Base.ViewModels.service
         public DelegateCommand RemoveSelectedItemCommand { get; private set; }
         public DelegateCommand KeepSelectedItemCommand { get; private set; }
         public DelegateCommand DesSelectionChangedCommand { get; private set; }
-        private int _pageCount;
+        private int _pageCount = 5000;
         public int PageCount
         {
             get { return _pageCount; }
@@ -719,7 +719,7 @@ namespace TELREBEX.Base.ViewModels.service
                     parameters.Add(Managerment);
                     QueryWhere += string.Format("and c.manager_name like ? || '%'");
                 }
-		if (QueryWhere == "")
+		if (QueryWhere.Replace("and o.status not in (70,10,11,12)", "").Trim() == "")
                 {
                     QueryWhere += string.Format(" AND TRUNC(o.CREATE_DATE)>SYSDATE-30 ");
                 }
