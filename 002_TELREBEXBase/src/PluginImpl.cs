@@ -37,6 +37,7 @@ namespace TELREBEX.Base
 
         public void Init()
         {
+            Utils.ElectronicBalanceSerialPort.Init();
         }
         /// <summary>
         /// 初始化菜单

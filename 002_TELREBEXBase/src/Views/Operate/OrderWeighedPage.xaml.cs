@@ -29,6 +29,7 @@ namespace TELREBEX.Base.Views.Operate
         public OrderWeighedPage()
         {
             InitializeComponent();           
+            Utils.ElectronicBalanceSerialPort.DataReceived = weight => Application.Current.Dispatcher.Invoke(() => ((ViewModels.Operate.OrderWeightPageViewModel)DataContext).NewWeight = weight);
         }
         #endregion
 
