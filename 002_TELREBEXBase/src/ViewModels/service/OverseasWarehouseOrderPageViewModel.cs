@@ -1125,7 +1125,7 @@ namespace TELREBEX.Base.ViewModels.service
 
                 }
 
-                if (Builder == "")
+                if (Builder.Replace(" and ( PC.TYPE = 2 )", "").Replace(" and o.status != 70 ", "") == "")
                 {
                     Builder += string.Format(" AND TRUNC(o.CREATE_DATE)>SYSDATE-30 ");
                 }
