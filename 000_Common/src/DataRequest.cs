@@ -20,7 +20,7 @@ namespace Common
     /// column's DefaultValue. The trailing bool of Query (log) writes the SQL and its parameters to
     /// Trace; that of QueryDictionary (keepColumns) keeps the columns, with null values, when there is no row.
     /// In a returned table, numbers are decimal and dates are text ("yyyy-MM-dd HH:mm:ss"); a null, or "" in a
-    /// column that is not text, written into a row is stored as DBNull.
+    /// column that is not text, written into a row is stored as DBNull, in the table and in its Clone() and Copy().
     /// </summary>
     public class DataRequest
     {
@@ -178,7 +178,7 @@ namespace Common
             }
             JObject data = (JObject)answer.GetValue("data", StringComparison.OrdinalIgnoreCase);
 
-            DataTable table = new DataTable();
+            DataTable table = new QueryTable();
             List<string> types = new List<string>();
             foreach (JToken column in (JArray)data.GetValue("columns", StringComparison.OrdinalIgnoreCase))
             {
@@ -187,13 +187,6 @@ namespace Common
                 types.Add(type);
                 table.Columns.Add(name, type == "number" ? typeof(decimal) : typeof(string));
             }
-            table.ColumnChanging += (sender, e) =>
-            {
-                if (e.ProposedValue == null || (e.Column.DataType != typeof(string) && "".Equals(e.ProposedValue)))
-                {
-                    e.ProposedValue = DBNull.Value;
-                }
-            };
             foreach (JToken row in (JArray)data.GetValue("rows", StringComparison.OrdinalIgnoreCase))
             {
                 JArray cells = (JArray)row;
@@ -276,6 +269,23 @@ namespace Common
             {
                 return reader.ReadToEnd();
             }
+        }
+    }
+
+    /// <summary>
+    /// The table of a query: a null, or "" in a column that is not text, is stored as DBNull; Clone() and Copy() keep the rule.
+    /// </summary>
+    public class QueryTable : DataTable
+    {
+        public QueryTable()
+        {
+            ColumnChanging += (sender, e) =>
+            {
+                if (e.ProposedValue == null || (e.Column.DataType != typeof(string) && "".Equals(e.ProposedValue)))
+                {
+                    e.ProposedValue = DBNull.Value;
+                }
+            };
         }
     }
 }

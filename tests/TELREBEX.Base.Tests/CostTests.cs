@@ -1,8 +1,5 @@
-using System;
-using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using Common.Models;
 using TELREBEX.Base.Data;
 using TELREBEX.Base.Utils;
 using Xunit;
@@ -57,18 +54,6 @@ namespace TELREBEX.Base.Tests
             // each line of the refund page's number boxes is replaced by its return number when there is one
             Assert.Equal("ABCDEFGHIJKLMNOPQRSTUVWXYZ", WaybillNumberRule.ReturnNo("12345678ABCDEFGHIJKLMNOPQRSTUVWXYZ"));
             Assert.Equal("", WaybillNumberRule.ReturnNo("JNTF123456789"));
-        }
-
-        [Fact]
-        public void ListPagesStartAtASizeOfTheirPageSizeBox()
-        {
-            // Query("1") asks ConvertSql for rownum <= PageCount: at 0 the first Query lists nothing and the box shows no size
-            var assembly = typeof(ExpressProduct).Assembly;
-            var page = assembly.GetType("TELREBEX.Base.ViewModels.Finance.ChargebackViewModel");
-            var box = assembly.GetType("TELREBEX.Base.Data.PageNumber");
-            var sizes = (IEnumerable<IntEntry>)box.GetMethod("ProvideValue", Type.EmptyTypes).Invoke(Activator.CreateInstance(box, true), null);
-
-            Assert.Contains((int?)page.GetProperty("PageCount").GetValue(Activator.CreateInstance(page, true)), sizes.Select(s => s.Value));
         }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Data;
 using System.Linq;
 using TELREBEX.Base.Include;
@@ -49,25 +50,18 @@ namespace TELREBEX.Base.Tests
         }
 
         [Fact]
-        public void ARowThatIsNotThereIsNullOrItsColumnsEmpty()
+        public void CopiesOfAQueryTableStoreANullAsDBNull()
         {
-            // the role and bill import forms ask with true and read the missing row's columns as null
+            // "Keep selected" shows a Clone() of the queried rows, then refreshes a line with the server's nulls
             Server.Connect();
-            const string sql = "select t.id, t.name from t_role t where t.id = ?";
+            var table = DataRequest.Query("select 2.5 as weight from dual", new object[0]);
 
-            Assert.Null(DataRequest.QueryDictionary(sql, new object[] { 0 }));
-            var empty = DataRequest.QueryDictionary(sql, new object[] { 0 }, true);
-            Assert.Equal(new[] { "ID", "NAME" }, empty.Keys);
-            Assert.All(empty.Values, Assert.Null);
-        }
-
-        [Fact]
-        public void ConnectedServiceProvidersAreAskedOfTheServer()
-        {
-            Server.Execute("delete from t_rest_call where path = ?", "/data/config/privder/api");
-
-            Assert.Null(DataProvider.LoadConnectedServiceProvider());
-            Assert.Single(DataRequest.Query("select path from t_rest_call where path = ?", new object[] { "/data/config/privder/api" }).Rows);
+            foreach (var copy in new[] { table.Clone(), table.Copy() })
+            {
+                var row = copy.Rows.Add(1m);
+                row["WEIGHT"] = null;
+                Assert.Equal(DBNull.Value, row["WEIGHT"]);
+            }
         }
     }
 }

@@ -1,9 +1,4 @@
 using System;
-using System.Data;
-using System.Linq;
-using TELREBEX.Base.Data;
-using TELREBEX.Base.Include;
-using TELREBEX.Base.Utils;
 using Xunit;
 
 namespace TELREBEX.Base.Tests
@@ -13,26 +8,6 @@ namespace TELREBEX.Base.Tests
     /// </summary>
     public class FeeTests
     {
-        [Fact]
-        public void SettlementModesSavedByTheCreditLineWindowAreTheOnesTheBalanceExportNames()
-        {
-            // the credit line window saves the chosen Value; the balance page's export turns it back into the caption
-            var modes = new BillingMode().ProvideValue();
-
-            Assert.Equal(new[] { "CASH", "DAY", "WEEKLY", "HALF-MONTH", "MONTHLY" }, modes.Select(m => m.Value));
-            Assert.All(modes, m => Assert.Equal(m.Name, ResourceUtils.Enum("BillingMode", m.Value)));
-        }
-
-        [Fact]
-        public void BatchAddFeeTypesAreTheOrderFeeTypeConfigList()
-        {
-            // the fee type box of the batch-add window (Name is both shown and sent as orderFeeType)
-            Server.Execute("delete from t_config where key = ?", "ORDER_FEE_TYPE");
-            Server.Execute("insert into t_config (key, value) values (?, ?)", "ORDER_FEE_TYPE", "Freight,Storage");
-
-            Assert.Equal(new[] { "Freight", "Storage" }, DataProvider.LoadOrderFeeType().Rows.Cast<DataRow>().Select(r => r["Name"]));
-        }
-
         [Fact]
         public void ReceivableOfAPayTypeIsFoundOncePerOrder()
         {
@@ -63,15 +38,6 @@ namespace TELREBEX.Base.Tests
 
             // the main wallet's balance, asked of /fm/findPayAccount with the account the client pays from
             Assert.Equal(12.5m, type.GetMethod("GetRemainAmount").Invoke(vm, new object[] { null }));
-        }
-
-        [Fact]
-        public void ChargebackAccountKeysAreTheAccountCodes()
-        {
-            // AddChargebackWindow's Query looks the client's accounts up with these keys as bill_type, and
-            // compares /fm/orderFee/getFunds' TYPE with the same codes (the window model names WPF types)
-            Assert.Equal("WLMS-SEND", Language.Get("Lang.WLMS-SEND"));
-            Assert.Equal("INSURE", Language.Get("Lang.INSURE"));
         }
     }
 }

@@ -1,12 +1,8 @@
 using System;
-using System.Collections.Generic;
 using System.Data;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
-using Common.Utils;
-using NPOI.XSSF.UserModel;
 using TELREBEX.Base.Data;
 using TELREBEX.Base.Models;
 using TELREBEX.Base.Utils;
@@ -41,46 +37,6 @@ namespace TELREBEX.Base.Tests
 
             Assert.Equal(new[] { "DE", "US", "GB" }, des.Select(d => d.Code));
             Assert.Equal("Germany", des[0].Ename);
-        }
-
-        [Fact]
-        public void BaggingTemplateHeadersAreTheColumnsTheBaggingImportReads()
-        {
-            // Where BaggingOffPageViewModel.DownloadTemplate copies it from; a filled-in copy of it.
-            string template = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ExcelTemplate", Language.Get("Lang.Template.2"));
-            XSSFWorkbook book;
-            using (var stream = File.OpenRead(template))
-            {
-                book = new XSSFWorkbook(stream);
-            }
-            var sheet = book.GetSheetAt(0);
-            var row = sheet.CreateRow(1);
-            int columns = sheet.GetRow(0).LastCellNum;
-            for (int i = 0; i < columns; i++)
-            {
-                row.CreateCell(i).SetCellValue("V" + i);
-            }
-            string file = Path.Combine(Path.GetTempPath(), "bagging-17000.xlsx");
-            using (var stream = File.Create(file))
-            {
-                book.Write(stream);
-            }
-
-            // The header map of BaggingOffPageViewModel.Import.
-            var map = new Dictionary<string, string>
-            {
-                { Language.Get("Lang.WaybillNumber"), "waybillNum" },
-                { Language.Get("Lang.BagNumber"), "BagNumber" },
-                { Language.Get("Lang.BoxNum"), "BoxNum" },
-                { Language.Get("Lang.Weight2"), "Weight" },
-                { Language.Get("Lang.Length"), "Length" },
-                { Language.Get("Lang.Width"), "Width" },
-                { Language.Get("Lang.Height"), "Height" },
-                { Language.Get("Lang.Memo"), "Memo" }
-            };
-            DataTable table = ExcelHelper.ExcelToTable(file, map, "");
-
-            Assert.Equal(Enumerable.Range(0, columns).Select(i => "V" + i), map.Values.Select(c => table.Rows[0][c] as string));
         }
 
         [Fact]

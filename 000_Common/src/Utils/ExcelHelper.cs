@@ -13,7 +13,7 @@ namespace Common.Utils
         /// Reads a sheet (the first one when sheet is empty) of an .xls or .xlsx file. The first
         /// row holds the headers; headerToColumn maps a header text to the name of a text column
         /// of the result. Every mapped column is in the result even when the sheet lacks its
-        /// header. Empty cells are ""; rows with no mapped value are skipped.
+        /// header. Empty cells are DBNull; rows with no mapped value are skipped.
         /// </summary>
         public static DataTable ExcelToTable(string filePath, Dictionary<string, string> headerToColumn, string sheet = "")
         {
@@ -29,7 +29,7 @@ namespace Common.Utils
             {
                 if (!table.Columns.Contains(column))
                 {
-                    table.Columns.Add(column, typeof(string)).DefaultValue = "";
+                    table.Columns.Add(column, typeof(string));
                 }
             }
 

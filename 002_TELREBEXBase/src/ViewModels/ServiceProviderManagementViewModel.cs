@@ -388,11 +388,11 @@ namespace TELREBEX.Base.ViewModels
                     Row["PASSWORD"] = Password;
                     Row["WEBSITE"] = WebSite;
                     Row["ADDRESS"] = Address;
-                    Row["COOPERATION_STATUS"] = CooperationState;
+                    Row["COOPERATION_STATUS"] = (object)CooperationState ?? DBNull.Value;
                     Row["CONTACT"] = Contact;
                     Row["PHONE"] = Phone;
                     Row["MEMO"] = Memo;
-                    Row["DISCOUNT"] = Discount;
+                    Row["DISCOUNT"] = (object)Discount ?? DBNull.Value;
                 }
                 else
                 {

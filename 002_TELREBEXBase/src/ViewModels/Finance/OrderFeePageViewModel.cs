@@ -1930,7 +1930,7 @@ namespace TELREBEX.Base.ViewModels.Finance
                 columnsList.Add(new ExcelGridTextColumn(Language.Get("Lang.WaybillNumber"), "WAYBILL_NUM"));
                 columnsList.Add(new ExcelGridTextColumn(Language.Get("Lang.TransportNumber"), "TRACKING_NUM"));
                 columnsList.Add(new ExcelGridTextColumn(Language.Get("Lang.ReferenceNo"), "REFER_NUM"));
-                columnsList.Add(new ExcelGridTextColumn(Language.Get("Lang.Product"), "PRODUCT_CHANNEL_NAME"));
+                columnsList.Add(new ExcelGridTextColumn(Language.Get("Lang.Product"), "EXPRESS_NAME"));
                 columnsList.Add(new ExcelGridTextColumn(Language.Get("Lang.Des"), "DES"));
                 columnsList.Add(new ExcelGridTextColumn(Language.Get("Lang.RealWeight3"), "ACTUAL_WEIGHT"));
                 columnsList.Add(new ExcelGridTextColumn(Language.Get("Lang.ScaleWeight"), "SCALE_WEIGHT"));

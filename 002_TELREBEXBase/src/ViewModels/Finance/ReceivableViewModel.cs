@@ -200,6 +200,7 @@ namespace TELREBEX.Base.ViewModels.Finance
         /// <returns></returns>
         public void FindRemainAmount()
         {
+            if (Row == null) return;
             if (Converter.Convert<int>(Converter.Convert<int>(Row["PAY_TYPE"])) == 0)
             {
                 RemainAmount(null);

@@ -155,19 +155,19 @@ namespace TELREBEX.Base.ViewModels.Operate
                         var row = DataTable.NewRow();
                         row["IsSelected"] = false;
                         row["WaybillNumber"] = Converter.Convert<string>(trow["WaybillNumber"]);
-                        if ("".Equals(trow["WaybillNumber"]))
+                        if (trow["WaybillNumber"] == DBNull.Value)
                         {
                             strError = strError + row["WaybillNumber"].ToString() + ":" + Language.Get("Lang.Alert.Required", "Lang.WaybillNumber") + "\r\n";
                         }
-                        else if ("".Equals(trow["BoxNum"]))
+                        else if (trow["BoxNum"] == DBNull.Value)
                         {
                             strError = strError + row["BoxNum"].ToString() + ":" + Language.Get("Lang.Alert.Required", "Lang.BoxNum") + "\r\n";
                         }
-                        else if ("".Equals(trow["Quantity"]))
+                        else if (trow["Quantity"] == DBNull.Value)
                         {
                             strError = strError + row["Quantity"].ToString() + ":" + Language.Get("Lang.Alert.Required", "Lang.Quantity") + "\r\n";
                         }
-                        else if ("".Equals(trow["SKU"]))
+                        else if (trow["SKU"] == DBNull.Value)
                         {
                             strError = strError + row["SKU"].ToString() + ":" + Language.Get("Lang.Alert.Required", "Lang.SKU") + "\r\n";
                         }

@@ -577,11 +577,11 @@ namespace TELREBEX.Base.ViewModels.service
                 // sees only channel type 1.
                 if (UserPermition.HasPermition("Q_TELREBEX"))
                 {
-                    condition += " and ( ot.product_channel_type = 1 )";
+                    condition += " and ( PC.TYPE = 1 )";
                 }
                 else if (UserPermition.HasPermition("Q_Overseas_warehouse"))
                 {
-                    condition += " and ( ot.product_channel_type != 1 )";
+                    condition += " and ( PC.TYPE != 1 )";
                 }
 
                 if (!string.IsNullOrEmpty(ClientName))
