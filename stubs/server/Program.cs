@@ -1,5 +1,5 @@
-// Stand-in for the TELREBEX backend server, which cannot be had here (see shared/PLAN.md, "The backend
-// server", and notes/wire.md). POST /query runs the client's Oracle SQL for real on MariaDB in
+// Stand-in for the TELREBEX backend server, which cannot be had here (see README.md, "The stand-in
+// server"). POST /query runs the client's Oracle SQL for real on MariaDB in
 // sql_mode=ORACLE; every other POST path is recorded in t_rest_call and answered with success, except
 // /fm/findPayAccount, answered with the account's balance in t_cache_amount, and the paths whose answer is
 // the backend's own logic (NotBuilt), answered with a failure. A GET answers 404: the stand-in holds no files.

@@ -1,5 +1,5 @@
 -- Schema of the stand-in backend (stubs/server): the tables and only the columns the client's SQL
--- reads (shared/gaps/server.md section 2), the stand-in's own t_rest_call, and the Oracle functions
+-- reads (README.md, "The stand-in server"), the stand-in's own t_rest_call, and the Oracle functions
 -- that MariaDB's sql_mode=ORACLE lacks. No seed data. Loaded by start.sh into database telrebex.
 -- Types: Oracle NUMBER(19)/NUMBER(10) -> BIGINT/INT, NUMBER -> DECIMAL(20,6), VARCHAR2 -> VARCHAR,
 -- DATE -> DATETIME, CLOB -> TEXT.
