@@ -24,14 +24,7 @@ namespace Common.Utils
             }
             ISheet source = string.IsNullOrEmpty(sheet) ? workbook.GetSheetAt(0) : workbook.GetSheet(sheet);
 
-            DataTable table = new DataTable();
-            foreach (string column in headerToColumn.Values)
-            {
-                if (!table.Columns.Contains(column))
-                {
-                    table.Columns.Add(column, typeof(string));
-                }
-            }
+            DataTable table = EmptyTable(headerToColumn);
 
             IRow header = source.GetRow(source.FirstRowNum);
             if (header == null)
@@ -70,6 +63,22 @@ namespace Common.Utils
                 if (hasValue)
                 {
                     table.Rows.Add(dataRow);
+                }
+            }
+            return table;
+        }
+
+        /// <summary>
+        /// A table with a text column for each column name of headerToColumn, and no rows.
+        /// </summary>
+        internal static DataTable EmptyTable(Dictionary<string, string> headerToColumn)
+        {
+            DataTable table = new DataTable();
+            foreach (string column in headerToColumn.Values)
+            {
+                if (!table.Columns.Contains(column))
+                {
+                    table.Columns.Add(column, typeof(string));
                 }
             }
             return table;

@@ -51,15 +51,7 @@ namespace Common.Utils
             {
                 return ExcelHelper.ExcelToTable(dialog.FileName, headerToColumn);
             }
-            DataTable table = new DataTable();
-            foreach (string column in headerToColumn.Values)
-            {
-                if (!table.Columns.Contains(column))
-                {
-                    table.Columns.Add(column, typeof(string));
-                }
-            }
-            return table;
+            return ExcelHelper.EmptyTable(headerToColumn);
         }
 
         /// <summary>
