@@ -12,7 +12,7 @@ namespace TELREBEX.Base.Data
             {
                 new IntEntry() { Value = 1, Name = Language.Get("Lang.Enum.MakeGroupStatus.1") },
                 new IntEntry() { Value = 2, Name = Language.Get("Lang.Enum.MakeGroupStatus.2") },
-                new IntEntry() { Value = 2, Name = Language.Get("Lang.Enum.MakeGroupStatus.3") }
+                new IntEntry() { Value = 3, Name = Language.Get("Lang.Enum.MakeGroupStatus.3") }
             };
             // The "none" entry has Value 0.
             if (this.Optional)
