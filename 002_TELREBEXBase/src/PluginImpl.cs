@@ -200,7 +200,7 @@ namespace TELREBEX.Base
                     // A fee code reaches the final else branch and adds both the overseas and TELREBEX
                     // order fee pages.
                     if (item.ToString() == "AddFee" || item.ToString() == "UpdateFee" || item.ToString() == "ImportFee" ||
-                            item.ToString() == "ResetWeight" || item.ToString() == "ResetWeight" || item.ToString() == "AddChargeback")//费用管理
+                            item.ToString() == "ResetWeight" || item.ToString() == "GetBalance" || item.ToString() == "AddChargeback")//费用管理
                     {
                         if (item.ToString() == "Q_Overseas_warehouse")
                         {
