@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Input;
 
@@ -10,7 +11,7 @@ namespace TELREBEX.Base.Utils
     /// </summary>
     public static class FocusBehavior
     {
-        static Dictionary<UIElement, RoutedEventHandler> handlers = new Dictionary<UIElement, RoutedEventHandler>();
+        static ConditionalWeakTable<UIElement, RoutedEventHandler> handlers = new ConditionalWeakTable<UIElement, RoutedEventHandler>();
 
         public static readonly DependencyProperty IsFocusedProperty =
             DependencyProperty.RegisterAttached("IsFocused", typeof(bool?), typeof(FocusBehavior),
@@ -22,8 +23,9 @@ namespace TELREBEX.Base.Utils
                         var uie = (UIElement)s;
 
                         // Focus handlers are attached once per element, on the first change; the
-                        // dictionary keeps a reference to every element attached.
-                        if (!handlers.ContainsKey(uie))
+                        // table holds each attached element only weakly.
+                        RoutedEventHandler existing;
+                        if (!handlers.TryGetValue(uie, out existing))
                             Attach(uie);
 
                         // Only true moves focus; false or null never takes focus away.
