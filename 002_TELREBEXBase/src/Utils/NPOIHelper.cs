@@ -63,12 +63,12 @@ namespace TELREBEX.Base.Utils
                 //数据  
                 for (int i = sheet.FirstRowNum + 1; i <= sheet.LastRowNum; i++)
                 {
+                    if (sheet.GetRow(i) == null) continue;
                     DataRow dr = dt.NewRow();
                     bool hasValue = false;
                     foreach (int j in columns)
                     {
-                        // An empty sheet row makes GetRow return null and throw here, so reading
-                        // stops at the first missing row and returns the rows read so far.
+                        // Empty sheet rows are skipped above; a cell read that fails throws to the caller.
                         try
                         {
                             dr[j] = GetValueType(sheet.GetRow(i).GetCell(j));
@@ -80,7 +80,7 @@ namespace TELREBEX.Base.Utils
                         }
                         catch
                         {
-                            return dt;
+                            throw;
                         }
                     }
                     // Rows in which every cell is empty are skipped.
@@ -124,6 +124,10 @@ namespace TELREBEX.Base.Utils
             }
 
             //数据  
+            ICellStyle dataStyle = workbook.CreateCellStyle();
+            IFont dataFont = workbook.CreateFont();
+            dataFont.FontHeightInPoints = 12;//字体大小
+            dataStyle.SetFont(dataFont);
             for (int i = 0; i < dt.Rows.Count; i++)
             {
                 row = sheet.CreateRow(i + 1);
@@ -134,11 +138,7 @@ namespace TELREBEX.Base.Utils
                     row.CreateCell(j).SetCellValue(dt.Rows[i][j].ToString());
 
                     //设置字体
-                    ICellStyle styleFont = workbook.CreateCellStyle();
-                    IFont cellFont = workbook.CreateFont();
-                    cellFont.FontHeightInPoints = 12;//字体大小
-                    styleFont.SetFont(cellFont);
-                    row.Cells[j].CellStyle = styleFont;
+                    row.Cells[j].CellStyle = dataStyle;
 
 
                     //自适应列宽
@@ -178,14 +178,14 @@ namespace TELREBEX.Base.Utils
             workbook.Write(ms);
 
             byte[] arrayOfBytes = ms.ToArray();
-            string dirPath = @"C:\Users\Administrator\Desktop\TMS文件";
+            string dirPath = Path.IsPathRooted(file) ? Path.GetDirectoryName(file) : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory), "TMS文件");
 
             if (!Directory.Exists(dirPath))
             {
                 Directory.CreateDirectory(dirPath);
             }
 
-            using (FileStream fs = new FileStream(dirPath + "\\" + file, FileMode.Create, FileAccess.Write))
+            using (FileStream fs = new FileStream(Path.Combine(dirPath, file), FileMode.Create, FileAccess.Write))
             {
                 fs.Write(arrayOfBytes, 0, arrayOfBytes.Length);
                 fs.Flush();
@@ -349,7 +349,7 @@ namespace TELREBEX.Base.Utils
                                 {
                                     // Every generic property is treated as Nullable<T> and
                                     // converted to its underlying type.
-                                    pi.SetValue(t, Convert.ChangeType(dr[tempName], Nullable.GetUnderlyingType(pi.PropertyType)), null);
+                                    pi.SetValue(t, dr[tempName] == DBNull.Value ? null : Convert.ChangeType(dr[tempName], Nullable.GetUnderlyingType(pi.PropertyType)), null);
                                 }
 
                             }
