@@ -275,14 +275,13 @@ namespace TELREBEX.Base.ViewModel.Customer
                                       where rownum <= 5000", whereSql);
                 if (!string.IsNullOrEmpty(sql))
                 {
+                    // The bound table is cleared on the UI thread, before the worker starts.
+                    this.DataTable?.Clear();
                     BackgroundWorker bgWorker = new BackgroundWorker();
                     bgWorker.DoWork += (object sender, DoWorkEventArgs e) =>
                     {
                         try
                         {
-                            // This runs on a worker thread, so the table and IsLoading are changed
-                            // off the UI thread.
-                            this.DataTable?.Clear();
                             this.IsLoading = true;
                             DataTable dt = DataRequest.Query(sql, parameters.ToArray(), DataColumnUtils.IsSelectedDefaultFalse, true);
                             e.Result = dt;
@@ -333,7 +332,7 @@ namespace TELREBEX.Base.ViewModel.Customer
         public void Delete()
         {
             // The selected ids are sent as strings.
-            List<string> ids = this.DataTable.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString())).Select(i => i["ID"].ToString()).ToList();
+            List<string> ids = this.DataTable?.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString())).Select(i => i["ID"].ToString()).ToList() ?? new List<string>();
 
             if (ids.Count > 0)
             {
