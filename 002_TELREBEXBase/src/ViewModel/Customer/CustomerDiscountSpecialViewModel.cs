@@ -132,16 +132,16 @@ namespace TELREBEX.Base.ViewModel.Customer
                 {
                     dr = DataTable.NewRow();
                     dr["DES"] = Common.Utils.Converter.Convert<string>(item["des"]);
-                    dr["WEIGHTBEGIN"] = (double?)item["weightBegin"];
-                    dr["WEIGHTEND"] = (double?)item["weightEnd"];
+                    dr["WEIGHTBEGIN"] = (object)(double?)item["weightBegin"] ?? DBNull.Value;
+                    dr["WEIGHTEND"] = (object)(double?)item["weightEnd"] ?? DBNull.Value;
                     var f = (double?)item["fileDiscount"];
                     var p = (double?)item["pakageDiscount"];
                     var w = (double?)item["waterbagDiscount"];
                     // Stored discounts are fractions and the grid shows percentages, e.g. 0.85
                     // shows as 85. A null stays null through the multiply.
-                    dr["FILEDISCOUNT"] = (double?)f * 100;
-                    dr["PAKAGEDISCOUNT"] = (double?)p * 100;
-                    dr["WATERBAGDISCOUNT"] = (double?)w * 100;
+                    dr["FILEDISCOUNT"] = (object)((double?)f * 100) ?? DBNull.Value;
+                    dr["PAKAGEDISCOUNT"] = (object)((double?)p * 100) ?? DBNull.Value;
+                    dr["WATERBAGDISCOUNT"] = (object)((double?)w * 100) ?? DBNull.Value;
                     DataTable.Rows.Add(dr);
                 }
             }
