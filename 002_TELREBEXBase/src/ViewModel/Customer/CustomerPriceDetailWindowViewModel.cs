@@ -215,6 +215,10 @@ namespace TELREBEX.Base.ViewModel.Customer
         /// </summary>
         public void AddLine()
         {
+            if (DataTable == null)
+            {
+                return;
+            }
             DataRow row = DataTable.NewRow();
             DataTable.Rows.Add(row);
 
