@@ -148,7 +148,7 @@ namespace TELREBEX.Base.ViewModels
             win.MultipleClientId = new List<int?>();
             win.MultipleClientName = new List<string>();
             win.MultipleManagerName = new List<string>();
-            foreach (DataRow dr in Data.Rows)
+            foreach (DataRow dr in (Data ?? _template).Rows)
             {
                 var id = Converter.Convert<int?>(dr["ID"]);
                 var client_name = Converter.Convert<string>(dr["NAME"]) ?? "";
@@ -163,7 +163,7 @@ namespace TELREBEX.Base.ViewModels
             }
             if (win.MultipleClientId.Count == 0)
             {
-                foreach (DataRow dr in Data.Rows)
+                foreach (DataRow dr in (Data ?? _template).Rows)
                 {
                     var id = Converter.Convert<int?>(dr["ID"]);
                     var client_name = Converter.Convert<string>(dr["NAME"]) ?? "";
