@@ -268,6 +268,7 @@ namespace TELREBEX.Base.ViewModels
                                                                                   from t_order      b,
                                                                                        t_order_fee i
                                                                                  where b.id = i.order_id
+                                                                                   and b.id = o.id
                                                                                   )
                                                                          group by o.client_id) ob
                                                                 on ob.client_id = c. id where 1 = 1 
@@ -276,12 +277,12 @@ namespace TELREBEX.Base.ViewModels
 
                 if (!string.IsNullOrEmpty(sql))
                 {
+                    this.DataTable?.Clear();
                     var bw = new BackgroundWorker();
                     bw.DoWork += (sender, e) =>
                     {
                         try
                         {
-                            this.DataTable?.Clear();
                             this.IsLoading = true;
 
                             var dt =DataRequest.Query(sql, parameters.ToArray(), DataColumnUtils.IsSelectedDefaultFalse, true);
