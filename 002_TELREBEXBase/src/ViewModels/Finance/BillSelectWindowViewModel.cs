@@ -121,6 +121,18 @@ namespace TELREBEX.Base.ViewModels.Finance
                                         MEMO
                                          from t_service_provider_bill t where  t.payment_status <>1 and t.service_provider_id = {0}", ServiceProviderId),DataColumnUtils.IsSelectedDefaultFalse);
                      
+                    string kw = KeyWords == null ? string.Empty : KeyWords.Trim();
+                    if (kw.Length > 0)
+                    {
+                        for (int i = Data.Rows.Count - 1; i >= 0; i--)
+                        {
+                            DataRow r = Data.Rows[i];
+                            if (!(r["BILL_NUM"].ToString().Contains(kw) || r["MEMO"].ToString().Contains(kw)))
+                            {
+                                Data.Rows.RemoveAt(i);
+                            }
+                        }
+                    }
                     this.Data = Data;
                 }
                 catch (Exception ex)
