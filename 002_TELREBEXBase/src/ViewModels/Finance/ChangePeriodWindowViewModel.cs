@@ -317,9 +317,9 @@ namespace TELREBEX.Base.ViewModels.Finance
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                MessageBox.Show(Language.Get("Lang.UpdateFailed") + ":" + ex.Message);
             }
         }
         /// <summary>
