@@ -11,6 +11,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
+using System.Globalization;
 using System.Windows;
 using System.Linq;
 using System.Windows.Controls;
@@ -204,17 +205,16 @@ namespace TELREBEX.Base.ViewModels.Finance
                 }
                 if (BeginDate != null)
                 {
-                    // Drops the last 8 characters of the culture-formatted value, which assumes a
-                    // time part such as "0:00:00" that is 8 characters long. For example "2020/1/5
-                    // 0:00:00" becomes "2020-1-5".
-                    string str_sdate = BeginDate.ToString().Substring(0, BeginDate.ToString().Length - 8).Replace("/", "-").Trim();
+                    // Formats the date part only, independent of the machine culture. For example
+                    // 5 January 2020 becomes "2020-01-05".
+                    string str_sdate = BeginDate.Value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
                     sqlParameters.Add(str_sdate);
                     sql_params += " and trunc(t.create_date)>=to_date(?,'yyyy-MM-dd')";
 
                 }
                 if (EndDate != null)
                 {
-                    string str_edate = EndDate.ToString().Substring(0, EndDate.ToString().Length - 8).Replace("/", "-").Trim();
+                    string str_edate = EndDate.Value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
                     sqlParameters.Add(str_edate);
                     sql_params += " and trunc(t.create_date)<=to_date(?,'yyyy-MM-dd')";
                 }
@@ -247,17 +247,16 @@ namespace TELREBEX.Base.ViewModels.Finance
                                               where 1=1 {sql_params} order by t.create_date desc", PageArgument.RowsStart, PageArgument.RowsEnd);
                 if (!string.IsNullOrEmpty(sql))
                 {
+                    if (type == "1")
+                    {
+                        // Clearing happens on the calling thread, before the worker starts.
+                        DataList?.Clear();
+                    }
                     BackgroundWorker worker = new BackgroundWorker();
                     worker.DoWork += (sender, e) =>
                     {
                         try
                         {
-                            if (type == "1")
-                            {
-                                // Clearing happens on the worker thread, on a table that may be
-                                // bound to the grid.
-                                DataList?.Clear();
-                            }
                             IsLoading = true;
                             DataTable dataTable = DataRequest.Query(sql, sqlParameters.ToArray(), DataColumnUtils.IsSelectedDefaultFalse, true);
                             e.Result = dataTable;
@@ -274,11 +273,11 @@ namespace TELREBEX.Base.ViewModels.Finance
                         DataTable dataTable = (DataTable)e.Result;
                         if (dataTable != null)
                         {
-                            if (type == "1")
+                            if (type == "1" || DataList == null)
                             {
                                 this.DataList = dataTable;
                             }
-                            if (type == "2")
+                            else if (type == "2")
                             {
                                 foreach (DataRow item in dataTable.Rows)
                                 {
