@@ -172,11 +172,10 @@ namespace TELREBEX.Base.ViewModels.Finance
             IList<IDictionary<string, object>> datas = new List<IDictionary<string, object>>();
             foreach (DataRow Row in DataAmount.Rows)
             {
-                // Stops at the first row with a blank number, so any rows after a blank one are
-                // not sent.
+                // Rows with a blank number are skipped; the rows after them are still sent.
                 if (string.IsNullOrWhiteSpace(Converter.Convert<string>(Row["Number"])))
                 {
-                    break;
+                    continue;
                 }
                 IDictionary<string, object> data = new Dictionary<string, object>();
                 data.Add("costType", CostType);
@@ -239,9 +238,8 @@ namespace TELREBEX.Base.ViewModels.Finance
                     {
                         DataRow dr = this.DataAmount.NewRow();
                         dr["Number"] = data.Rows[i]["Number"] == null ? "" : data.Rows[i]["Number"].ToString();
-                        // An empty string cannot be stored in the decimal Amount column; it throws
-                        // here and the catch reports it as an Excel error.
-                        dr["Amount"] = data.Rows[i]["Amount"] == null ? "" : data.Rows[i]["Amount"].ToString();
+                        // An empty amount cell is stored as DBNull in the decimal Amount column.
+                        dr["Amount"] = data.Rows[i]["Amount"] == null || string.IsNullOrWhiteSpace(data.Rows[i]["Amount"].ToString()) ? (object)DBNull.Value : data.Rows[i]["Amount"].ToString();
                         // Rows added before a failure remain in the table, so a bad row can leave
                         // a partial import.
                         this.DataAmount.Rows.Add(dr);
