@@ -193,7 +193,7 @@ namespace TELREBEX.Base.ViewModels.Finance
             foreach (DataRow row in DataAmount.Rows)
             {
                 if (string.IsNullOrWhiteSpace(Converter.Convert<string>(row["Number"])))
-                { break; }
+                { continue; }
                 Dictionary<string, object> dic = new Dictionary<string, object>();
                 dic.Add("orderFeeType", this.OrderFeeType);
                 dic.Add("amount", row["Amount"]);
@@ -249,7 +249,7 @@ namespace TELREBEX.Base.ViewModels.Finance
                     {
                         var row = DataAmount.NewRow();
                         row["Number"] = dt.Rows[i]["Number"] == null ? "" : dt.Rows[i]["Number"].ToString();
-                        row["Amount"] = dt.Rows[i]["Amount"] == null ? "" : dt.Rows[i]["Amount"].ToString();
+                        row["Amount"] = dt.Rows[i]["Amount"] == null || string.IsNullOrWhiteSpace(dt.Rows[i]["Amount"].ToString()) ? (object)DBNull.Value : dt.Rows[i]["Amount"].ToString();
                         DataAmount.Rows.Add(row);
                     }
                 }
