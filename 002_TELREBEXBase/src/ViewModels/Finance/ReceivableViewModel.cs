@@ -200,17 +200,16 @@ namespace TELREBEX.Base.ViewModels.Finance
         /// <returns></returns>
         public void FindRemainAmount()
         {
-            if (Row == null) return;
-            if (Converter.Convert<int>(Converter.Convert<int>(Row["PAY_TYPE"])) == 0)
+            if (Converter.Convert<int>(PayMethod) == 0)
             {
                 RemainAmount(null);
             }
-            if (Converter.Convert<int>(Row["PAY_TYPE"]) == 1)
+            if (Converter.Convert<int>(PayMethod) == 1)
             {
                 RemainAmount("1103");
             }
-            if (Converter.Convert<int>(Row["PAY_TYPE"]) == 2) {
-                Row["REMAINAMOUNT"] = Converter.Convert<decimal>(0);
+            if (Converter.Convert<int>(PayMethod) == 2) {
+                RemainAmountText = Converter.Convert<decimal>(0).ToString();
             }
         }
 
@@ -300,7 +299,7 @@ namespace TELREBEX.Base.ViewModels.Finance
                     balance = Converter.Convert<decimal>(result.Data.ToString());
                 }
             }
-            Row["REMAINAMOUNT"] = balance;
+            RemainAmountText = balance.ToString();
         }
         /// <summary>
         /// 查询账单
