@@ -571,6 +571,10 @@ namespace TELREBEX.Base.ViewModels.Finance
                                 catch (Exception wtf)
                                 {
                                     string msg2 = wtf.Message;
+                                    lock (SaveList)
+                                    {
+                                        hinFBAg += item.SERVICEPROVIDER_NUMBER + ": " + msg2 + "\r\n";
+                                    }
                                 }
                             });
                             // SaveList collects rows in completion order, so the grid order can
@@ -874,10 +878,10 @@ namespace TELREBEX.Base.ViewModels.Finance
                                     Result<Dictionary<string, object>> res = DataRequest.Post<Dictionary<string, object>>("/serviceProviderBill/calculateCost", param, 5 * 1000 * 60);
                                     if (res.Status == "success")
                                     {
-                                        // Worker threads write into rows of the bound DataTable;
-                                        // locking on the table keeps one writer at a time across
-                                        // the cost, difference and result columns of a row.
-                                        lock (DataTable)
+                                        // Worker threads hand row writes to the UI thread, which
+                                        // owns the bound DataTable, so the cost, difference and
+                                        // result columns of a row are written there.
+                                        Application.Current.Dispatcher.Invoke(new System.Action(() =>
                                         {
                                             item["FORECAST_COST"] = Converter.Convert<decimal?>(res.Data["forecastCost"]);
                                             item["SERVICEPROVIDER_FORECAST_COST"] = Converter.Convert<decimal?>(res.Data["serviceProviderCost"]);
@@ -887,10 +891,10 @@ namespace TELREBEX.Base.ViewModels.Finance
                                             item["DIFF_AMOUNT"] = Converter.Convert<decimal?>(item["SERVICEPROVIDER_COST"]) - Converter.Convert<decimal?>(item["FORECAST_COST"]);
 
                                             // Success path marks a line as matching (1) only when
-                                            // DIFF_WEIGHT and DIFF_AMOUNT equal the configured
-                                            // WeightError and CostError exactly; any other value,
+                                            // DIFF_WEIGHT and DIFF_AMOUNT lie within the configured
+                                            // WeightError and CostError; any other value,
                                             // or a null on either side, gives 2 (not matching).
-                                            if (SettingValue.WeightError == Converter.Convert<decimal?>(item["DIFF_WEIGHT"]) && SettingValue.CostError == Converter.Convert<decimal?>(item["DIFF_AMOUNT"]))
+                                            if (Math.Abs(Converter.Convert<decimal?>(item["DIFF_WEIGHT"]) ?? decimal.MaxValue) <= SettingValue.WeightError && Math.Abs(Converter.Convert<decimal?>(item["DIFF_AMOUNT"]) ?? decimal.MaxValue) <= SettingValue.CostError)
                                             {
                                                 item["COMPARISON_RESULT"] = 1;
                                             }
@@ -900,16 +904,16 @@ namespace TELREBEX.Base.ViewModels.Finance
                                             }
 
                                             item["HINT_INFORMATION"] = Language.Get("Lang.RunSuccess");
-                                        }
+                                        }));
                                         return;
                                     }
-                                    lock (DataTable)
+                                    Application.Current.Dispatcher.Invoke(new System.Action(() =>
                                     {
                                         decimal? diffAmount = Converter.Convert<decimal?>(item["SERVICEPROVIDER_COST"]) - Converter.Convert<decimal?>(item["FORECAST_COST"]);
-                                        // Failure path: DIFF_AMOUNT becomes the FORECAST_COST
-                                        // already on the row when a difference could be computed,
+                                        // Failure path: DIFF_AMOUNT becomes the difference
+                                        // already computable from the row,
                                         // and 0 when either cost is null.
-                                        item["DIFF_AMOUNT"] = diffAmount.HasValue ? Converter.Convert<decimal?>(item["FORECAST_COST"]) : 0;
+                                        item["DIFF_AMOUNT"] = diffAmount.HasValue ? diffAmount.Value : 0;
 
                                         // Failure path uses a range test instead: a line matches
                                         // when neither difference is below its configured
@@ -926,7 +930,7 @@ namespace TELREBEX.Base.ViewModels.Finance
                                         }
 
                                         item["HINT_INFORMATION"] = Language.Get("Lang.RunFailed") + res.Message;
-                                    }
+                                    }));
                                 }
                                 catch (Exception ex)
                                 {                                    
