@@ -17,6 +17,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Text.RegularExpressions;
+using System.Globalization;
 
 namespace TELREBEX.Base.ViewModels.Finance
 {
@@ -203,6 +204,11 @@ namespace TELREBEX.Base.ViewModels.Finance
             // those rows.
             try
             {
+                if (DataTable == null)
+                {
+                    MessageBox.Show(Language.Get("Lang.PleaseCheckTheSata"));
+                    return;
+                }
                 List<string> lists = DataTable.AsEnumerable()
                 .Where(i => bool.Parse(i["IsSelected"].ToString()))
                 .Select(i => i["ID"].ToString()).ToList();
@@ -334,11 +340,9 @@ namespace TELREBEX.Base.ViewModels.Finance
 
                 if (BeginDate != null)
                 {
-                    // This drops the last eight characters of the culture-formatted value, which
-                    // assumes a trailing time part of that width. It then turns slashes into
-                    // hyphens so the result fits to_date's 'yyyy-MM-dd'. A culture that formats
-                    // dates differently yields a string that pattern cannot read.
-                    string beginDate = this.BeginDate.ToString().Substring(0, this.BeginDate.ToString().Length - 8).Replace("/", "-").Trim();
+                    // The date is formatted with the invariant culture as 'yyyy-MM-dd', so the
+                    // result fits to_date's pattern whatever the current culture is.
+                    string beginDate = this.BeginDate.Value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
                     // The SQL uses positional "?" placeholders. Each value must be added in the
                     // same order as its fragment is appended to where, or values bind to the wrong
                     // columns.
@@ -348,7 +352,7 @@ namespace TELREBEX.Base.ViewModels.Finance
 
                 if (EndDate != null)
                 {
-                    string endDate = this.EndDate.ToString().Substring(0, this.EndDate.ToString().Length - 8).Replace("/", "-").Trim();
+                    string endDate = this.EndDate.Value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
                     parameters.Add(endDate);
                     where = where + " and trunc(spb.create_date)<=to_date(?,'yyyy-MM-dd')";
                 }
@@ -489,19 +493,19 @@ namespace TELREBEX.Base.ViewModels.Finance
 
                 if (!string.IsNullOrEmpty(sql))
                 {
+                    // Type "1" replaces the table with fresh results, and this clears the
+                    // old rows first on the UI thread. Type "2" appends the result rows to the
+                    // current table, which must then already exist with the same columns.
+                    if (type == "1")
+                    {
+                        this.DataTable?.Clear();
+                    }
+
                     BackgroundWorker bw = new BackgroundWorker();
                     bw.DoWork += (sender, e) =>
                     {
                         try
                         {
-                            // Type "1" replaces the table with fresh results, and this clears the
-                            // old rows first. Type "2" appends the result rows to the current
-                            // table, which must then already exist with the same columns.
-                            if (type == "1")
-                            {
-                                this.DataTable?.Clear();
-                            }
-
                             this.IsLoading = true;
                             // DataColumnUtils.IsSelectedDefaultFalse is passed so that rows arrive
                             // with the IsSelected column that the selection-based commands read.
