@@ -243,18 +243,16 @@ namespace TELREBEX.Base.ViewModels.Finance
                 if (BeginDate.HasValue)
                 {
                     string beginDate = "";
-                    // Cuts the last eight characters of the culture-formatted DateTime to drop the
-                    // time part, then turns "/" into "-" so to_date can read it with 'yyyy-MM-dd'.
-                    // This depends on the current culture printing the date first and an
-                    // eight-character time last.
-                    beginDate = BeginDate.ToString().Substring(0, BeginDate.ToString().Length - 8).Replace("/", "-").Trim();
+                    // Formats the date part alone as yyyy-MM-dd so to_date can read it with
+                    // 'yyyy-MM-dd', whatever the current culture.
+                    beginDate = BeginDate.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                     parameters.Add(beginDate);
                     where += " and trunc(payment_date)>=to_date(?,'yyyy-MM-dd')";
                 }
                 if (EndDate.HasValue)
                 {
                     string endDate = "";
-                    endDate = EndDate.ToString().Substring(0, EndDate.ToString().Length - 8).Replace("/", "-").Trim();
+                    endDate = EndDate.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                     parameters.Add(endDate);
                     where += " and trunc(payment_date)<=to_date(?,'yyyy-MM-dd')";
                 }
@@ -287,12 +285,12 @@ namespace TELREBEX.Base.ViewModels.Finance
                     parameters.Add(ServiceProviderId);
                     where += " and t.service_provider_id = ?";
                 }
-                where += "   and rownum<=100  order by t.service_provider_id desc";
+                where += "  order by t.service_provider_id desc";
 
                 // The amount column is the sum of the item rows for each payment; nvl turns "no
                 // items" into 0 instead of null.
                 var sql = string.Format($@"
-                                select t.id,
+                                select * from (select t.id,
                                 t.service_provider_id,
                                 sp.name provider_name,
                                 t.payment_num,
@@ -311,7 +309,7 @@ namespace TELREBEX.Base.ViewModels.Finance
                            from T_SERVICE_PROVIDER_PAYMENT t
                            left join t_service_provider sp
                              on t.service_provider_id = sp.id
-                            where 1=1  {where}
+                            where 1=1  {where}) where rownum<=100
                                     ");
 
 
@@ -324,7 +322,6 @@ namespace TELREBEX.Base.ViewModels.Finance
                     {
                         try
                         {
-                            DataTable?.Clear();
                             IsLoading = true;
                             // The sql and parameter list are captured by the closure and are not
                             // changed after this point.
@@ -345,6 +342,7 @@ namespace TELREBEX.Base.ViewModels.Finance
                         DataTable = (DataTable)e.Result;
                         IsLoading = false;
                     };
+                    DataTable?.Clear();
                     work.RunWorkerAsync();
                 }
             }
