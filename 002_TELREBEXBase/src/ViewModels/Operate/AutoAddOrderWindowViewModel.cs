@@ -395,6 +395,14 @@ namespace TELREBEX.Base.ViewModels.Operate
                 }
                 else
                 {
+                    if (OrderId.HasValue)
+                    {
+                        OrderId = null;
+                        ClientId = null;
+                        ClientName = null;
+                        ConsigneeDes = null;
+                        ProductChannelCode = null;
+                    }
                     this.IsUpdate = false;
                 }
             }
