@@ -899,6 +899,7 @@ namespace TELREBEX.Base.ViewModels.Operate
             {
                 if (size.PaperName.Equals(this.PrinterSetting.PageSize))
                 {
+                    pdf.PrintDocument.DefaultPageSettings.PaperSize = size;
                     break;
                 }
             }
