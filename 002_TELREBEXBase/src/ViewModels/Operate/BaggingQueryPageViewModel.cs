@@ -11,6 +11,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 
@@ -553,16 +554,16 @@ namespace TELREBEX.Base.ViewModels.Operate
 
                 if (this.BeginDateOfBagging.HasValue)
                 {
-                    // The date goes in as its default ToString text under the current culture,
-                    // while the SQL parses it with a fixed yyyy-MM-dd HH24:MI:SS mask; both
+                    // The date goes in as culture-invariant text laid out like the SQL's fixed
+                    // yyyy-MM-dd HH24:MI:SS mask; both
                     // formats have to agree for the filter to bind.
-                    string strBegingTime = this.BeginDateOfBagging.ToString();
+                    string strBegingTime = this.BeginDateOfBagging.Value.ToString("yyyy-MM-dd  HH:mm:ss", CultureInfo.InvariantCulture);
                     parameters.Add(strBegingTime);
                     where += "  and trunc(p.create_date)>=to_date(?,'yyyy-MM-dd  HH24:MI:SS')  ";
                 }
                 if (this.EndDateOfBagging.HasValue)
                 {
-                    string strEnd_Time = this.EndDateOfBagging.ToString();
+                    string strEnd_Time = this.EndDateOfBagging.Value.ToString("yyyy-MM-dd  HH:mm:ss", CultureInfo.InvariantCulture);
                     parameters.Add(strEnd_Time);
                     where += "AND trunc(p.create_date) <= to_date(?,'yyyy-MM-dd  HH24:MI:SS') ";
                 }
