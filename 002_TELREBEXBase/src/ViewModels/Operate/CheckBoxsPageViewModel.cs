@@ -1241,8 +1241,8 @@ namespace TELREBEX.Base.ViewModels.Operate
                 newRow["ID"] = "";
                 newRow["SKU"] = sku;
                 newRow["NAME"] = "";
-                newRow["QUANTITY"] = ScanCount;
-                newRow["ACTUAL_QUANTITY"] = "";
+                newRow["QUANTITY"] = Common.Utils.Converter.Convert<int?>(0);
+                newRow["ACTUAL_QUANTITY"] = 1;
                 newRow["WEIGHT"] = "";
                 SkuDataTable.Rows.Add(newRow);
                 return true;
@@ -1388,6 +1388,7 @@ namespace TELREBEX.Base.ViewModels.Operate
                             if (item["PACKING_NO"].ToString()==(i + 1).ToString())
                             {
                                 preListStr = item["ID"].ToString();
+                                break;
                             }
                             else { preListStr = null; }
                         }
@@ -1454,38 +1455,25 @@ namespace TELREBEX.Base.ViewModels.Operate
                                     {
                                         OrderStatus = 12;
                                         var trackingList = DataProvider.LoadOrderAutoTrack();
-                                        if (trackingList == null)
+                                        var orderAutoTrack = trackingList == null ? null : trackingList.Find(o => "CHECK_IN".Equals(o.Action));
+                                        if (orderAutoTrack != null && orderAutoTrack.AutoAdd != null && (bool)orderAutoTrack.AutoAdd)
                                         {
-                                            continue;
+                                            string trackJson = JsonConvert.SerializeObject(new
+                                            {
+                                                orderId = OrderId,
+                                                trackingAlias = orderAutoTrack.TrackingAlias,
+                                                name = orderAutoTrack.TrackingName,
+                                                status = 12
+                                            });
+                                            Common.Result<int?> reTrack = DataRequest.Post<int?>("/tracking/add", trackJson);
                                         }
-                                        var orderAutoTrack = trackingList.Find(o => "CHECK_IN".Equals(o.Action));
-                                        if (orderAutoTrack == null)
-                                        {
-                                            continue;
-                                        }
-                                        if (orderAutoTrack.AutoAdd == null)
-                                        {
-                                            continue;
-                                        }
-                                        if (!(bool)orderAutoTrack.AutoAdd)
-                                        {
-                                            continue;
-                                        }
-                                        string trackJson = JsonConvert.SerializeObject(new
-                                        {
-                                            orderId = OrderId,
-                                            trackingAlias = orderAutoTrack.TrackingAlias,
-                                            name = orderAutoTrack.TrackingName,
-                                            status = 12
-                                        });
-                                        Common.Result<int?> reTrack = DataRequest.Post<int?>("/tracking/add", trackJson);
                                     }
                                 }
                                 else
                                 {
                                     TipAndSpeech(Language.Get("Lang.OrderHasWarehousing"), SpeechSettingModel.CheckIn.SaveFail, false);
                                 }
-                                if (reSku.Status == "success" && re.Status == "success")
+                                if (reSku.Status == "success" && (re == null || re.Status == "success"))
                                 {
                                     ScanCount = 0;
                                     TypeMode = "";
