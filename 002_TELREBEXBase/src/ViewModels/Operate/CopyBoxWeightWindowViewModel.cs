@@ -543,10 +543,13 @@ namespace TELREBEX.Base.ViewModels.Operate
             }
 
             // Generation starts at the number after the queried box, so "BOX007" proposes 8
-            // onward. Convert.ToInt32 throws when BoxNum has no trailing digits ("" is not a
-            // number) or when the digits exceed int range. This call sits outside the try, so that
-            // exception is not caught here.
-            BeginBoxNum = Convert.ToInt32(IsNumber(BoxNum)) + 1;
+            // onward. When BoxNum has no trailing digits ("" is not a number) or the digits
+            // exceed int range, BeginBoxNum is left as it is.
+            int boxNumber;
+            if (int.TryParse(IsNumber(BoxNum), out boxNumber))
+            {
+                BeginBoxNum = boxNumber + 1;
+            }
             try
             {
 
