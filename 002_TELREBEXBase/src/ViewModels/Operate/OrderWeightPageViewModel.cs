@@ -849,6 +849,10 @@ namespace TELREBEX.Base.ViewModels.Operate
         /// </summary>
         public void AddBoxsLine()
         {
+            if (ItemWeightData == null)
+            {
+                return;
+            }
             var _row = ItemWeightData.NewRow();
             _row["ORDER_ID"] = OrderId;
             _row["PACKING_NO"] = "";
