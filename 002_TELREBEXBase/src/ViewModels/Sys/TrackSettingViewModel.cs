@@ -380,7 +380,7 @@ namespace TELREBEX.Base.ViewModels.Sys
             else
             {
                 string keyword = str.ToUpper().Replace("'", "''");
-                sStr = $"where t.name like '%{keyword}%' or t.code like '%{keyword}%'";
+                sStr = $"where upper(t.name) like '%{keyword}%' or upper(t.code) like '%{keyword}%'";
             }
 
             try
