@@ -246,7 +246,7 @@ namespace TELREBEX.Base.ViewModels
             {
                 var rows = this.DataTable.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString()));
 
-                if (rows != null)
+                if (rows.Any())
                 {
                     foreach (var row in rows)
                     {
