@@ -973,7 +973,7 @@ namespace TELREBEX.Base.ViewModels.service
         {
             try
             {
-                var row = DataTable.AsEnumerable().Where(i => Boolean.Parse(i["IsSelected"].ToString())).ToList();
+                var row = DataTable?.AsEnumerable().Where(i => Boolean.Parse(i["IsSelected"].ToString())).ToList();
                 if (row == null || row.Count == 0)
                 {
                     MessageBox.Show(Language.Get("Lang.PleaseSelectedOne"));
@@ -1021,6 +1021,10 @@ namespace TELREBEX.Base.ViewModels.service
                 {
                     var res = (Common.Result<object>)e.Result;
                     this.IsLoading = false;
+                    if (res == null)
+                    {
+                        return;
+                    }
                     if (res.Status == "success")
                     {
                         SaveFileDialog sfd = new SaveFileDialog();
@@ -1519,15 +1523,15 @@ namespace TELREBEX.Base.ViewModels.service
 
                 if (!string.IsNullOrEmpty(QuerySql))
                 {
+                    if (type == "1")
+                    {
+                        DataTable?.Clear();
+                    }
                     BackgroundWorker backgroundWorker = new BackgroundWorker();
                     backgroundWorker.DoWork += (sender, e) =>
                     {
                         try
                         {
-                            if (type == "1")
-                            {
-                                DataTable?.Clear();
-                            }
                             this.IsLoading = true;
                             var result = DataRequest.Query(QuerySql, parameters.ToArray(), row: DataColumnUtils.IsSelectedDefaultFalse);
                             e.Result = result;
@@ -1833,6 +1837,10 @@ namespace TELREBEX.Base.ViewModels.service
                 {
                     var res = (Common.Result<object>)e.Result;
                     this.IsLoading = false;
+                    if (res == null)
+                    {
+                        return;
+                    }
                     if (res.Status == "success")
                     {
                         SaveFileDialog sfd = new SaveFileDialog();
@@ -1920,6 +1928,10 @@ namespace TELREBEX.Base.ViewModels.service
                 {
                     var res = (Common.Result<object>)e.Result;
                     this.IsLoading = false;
+                    if (res == null)
+                    {
+                        return;
+                    }
                     if (res.Status == "success")
                     {
                         SaveFileDialog sfd = new SaveFileDialog();
