@@ -19,6 +19,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -1138,21 +1139,20 @@ namespace TELREBEX.Base.ViewModels.service
                     switch (DateType)
                     {
                         case "业务日期":
-                            // StartTime and EndTime are sent as text from ToString and parsed by
-                            // to_date with a fixed pattern, so the match depends on the current
-                            // culture's date format.
+                            // StartTime and EndTime are sent as text in the same fixed pattern
+                            // that to_date parses, whatever the current culture.
                             if (StartTime != null)
                             {
                                 // The date column is truncated to the day while the bound keeps
                                 // its time part, so a bound with a time after midnight moves the
                                 // start or end by a day.
-                                var start = StartTime.ToString();
+                                var start = StartTime.Value.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
                                 parameters.Add(start);
                                 query += " and trunc(o.CREATE_DATE) >= to_date(?,'yyyy-mm-dd hh24:mi:ss') ";
                             }
                             if (EndTime != null)
                             {
-                                var end = EndTime.ToString();
+                                var end = EndTime.Value.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
                                 parameters.Add(end);
                                 query += " and trunc(o.CREATE_DATE) <= to_date(?,'yyyy-mm-dd hh24:mi:ss') ";
                             }
@@ -1160,13 +1160,13 @@ namespace TELREBEX.Base.ViewModels.service
                         case "出库日期":
                             if (StartTime != null)
                             {
-                                var start = StartTime.ToString();
+                                var start = StartTime.Value.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
                                 parameters.Add(start);
                                 query += " and trunc(o.OUT_DATE) >= to_date(?,'yyyy-mm-dd hh24:mi:ss') ";
                             }
                             if (EndTime != null)
                             {
-                                var end = EndTime.ToString();
+                                var end = EndTime.Value.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
                                 parameters.Add(end);
                                 query += " and trunc(o.OUT_DATE) <= to_date(?,'yyyy-mm-dd hh24:mi:ss') ";
                             }
@@ -1175,13 +1175,13 @@ namespace TELREBEX.Base.ViewModels.service
                         case "签收日期":
                             if (StartTime != null)
                             {
-                                var start = StartTime.ToString();
+                                var start = StartTime.Value.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
                                 parameters.Add(start);
                                 query += " and trunc(o.SIGN_DATE) >= to_date(?,'yyyy-mm-dd hh24:mi:ss') ";
                             }
                             if (EndTime != null)
                             {
-                                var end = EndTime.ToString();
+                                var end = EndTime.Value.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
                                 parameters.Add(end);
                                 query += " and trunc(o.SIGN_DATE) <= to_date(?,'yyyy-mm-dd hh24:mi:ss') ";
                             }
@@ -1355,19 +1355,18 @@ namespace TELREBEX.Base.ViewModels.service
                 string QuerySql = TELREBEX.Base.Include.SqlUtils.ConvertSql(sql, PageArgument.RowsStart, PageArgument.RowsEnd);
                 if (!string.IsNullOrEmpty(QuerySql))
                 {
-
+                    // The old rows are cleared on the UI thread before the query runs,
+                    // so a failed fresh query leaves the grid empty rather than showing
+                    // the previous results.
+                    if (type == "1")
+                    {
+                        DataTable?.Clear();
+                    }
                     BackgroundWorker bw = new BackgroundWorker();
                     bw.DoWork += (sender, e) =>
                     {
                         try
                         {
-                            // The old rows are cleared on the worker thread before the query runs,
-                            // so a failed fresh query leaves the grid empty rather than showing
-                            // the previous results.
-                            if (type == "1")
-                            {
-                                DataTable?.Clear();
-                            }
                             IsLoading = true;
                             var dt = DataRequest.Query(QuerySql, parameters.ToArray(), DataColumnUtils.IsSelectedDefaultFalse, true);
                             e.Result = dt;
@@ -1382,13 +1381,13 @@ namespace TELREBEX.Base.ViewModels.service
                         DataTable dt = (DataTable)e.Result;
                         if (dt != null)
                         {
-                            if (type == "1")
+                            if (type == "1" || DataTable == null)
                             {
                                 DataTable = dt;
                             }
                             // Type "2" appends the new window to the existing table by value, so
                             // the columns of both result sets must line up position by position.
-                            if (type == "2")
+                            else if (type == "2")
                             {
                                 foreach (DataRow row in dt.Rows)
                                 {
