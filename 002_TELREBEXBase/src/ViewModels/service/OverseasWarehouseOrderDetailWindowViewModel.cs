@@ -2314,7 +2314,7 @@ namespace TELREBEX.Base.ViewModels.service
             ConsigneeDesType = desType == null ? ConsigneeDesType : desType;
             // The warehouse list is reloaded before the warehouse code is applied, then the
             // channel list is refreshed for the destination.
-            if (!String.IsNullOrWhiteSpace(ConsigneeDes))
+            if (!String.IsNullOrWhiteSpace(ConsigneeDes) && (ConsigneeDesType == 1 || ConsigneeDesType == 2))
                 DesTypeSelectionChanged();
             var telrebexWarehousingCode = Converter.Convert<string>(dic["telrebexWarehousingCode"] == null ? null : dic["telrebexWarehousingCode"]);
             TelrebexWarehousingCode = telrebexWarehousingCode == null ? TelrebexWarehousingCode : telrebexWarehousingCode;
@@ -3924,9 +3924,8 @@ namespace TELREBEX.Base.ViewModels.service
                     temp = temp + (int)item.Code;
                 }
             }
-            // When nothing is ticked the sum is 0, and the earlier SpecialProducts value is kept
-            // rather than cleared.
-            if (temp != 0) SpecialProducts = temp;
+            // When nothing is ticked the sum is 0, and SpecialProducts is cleared.
+            SpecialProducts = temp != 0 ? temp : (int?)null;
         }
 
         /* 货物类型 */
