@@ -520,7 +520,16 @@ namespace TELREBEX.Base.ViewModels.service
                 // Every fragment in whereSql starts with "and", so "where 1 = 1" lets any mix of
                 // filters be appended. Rows are numbered as rn after ordering by p.id desc, so rn
                 // 1 is the newest pickup.
-                String countSql = string.Format(@" select * from(select aa.*,rownum as rn  from (select p.id,
+                // The page window is bound after the filters, matching the order of its "?" in the
+                // statement.
+                String pageSql = "";
+                if (PageSize > 0)
+                {
+                    parameters.Add((CurrentPage - 1) * PageSize);
+                    parameters.Add(CurrentPage * PageSize);
+                    pageSql = " where rn > ? and rn <= ? ";
+                }
+                String countSql = string.Format(@" select * from(select aa.*,rownum as rn, count(*) over () as total_count  from (select p.id,
                                                to_char(p.pickup_date,'yyyy-mm-dd hh24:mi') as pickup_date,
                                                p.pieces,
                                                p.weight,
@@ -543,7 +552,7 @@ namespace TELREBEX.Base.ViewModels.service
                                                c.name as client_name
                                           from t_pickup p
                                           left join t_client c on c.id = p.client_id
-                                          where 1 = 1  {0}  order by p.id desc) aa) ", whereSql);
+                                          where 1 = 1  {0}  order by p.id desc) aa) {1} order by rn ", whereSql, pageSql);
 
 
                 if (!String.IsNullOrEmpty(countSql))
@@ -572,6 +581,8 @@ namespace TELREBEX.Base.ViewModels.service
                         // If the query threw, e.Result was never set, so DataTable ends up null
                         // and the grid stays empty after the error message.
                         DataTable = (DataTable)e.Result;
+                        TotalCount = DataTable != null && DataTable.Rows.Count > 0 ? System.Convert.ToInt32(DataTable.Rows[0]["TOTAL_COUNT"]) : 0;
+                        TotalPage = PageSize > 0 ? Math.Max(1, (TotalCount + PageSize - 1) / PageSize) : 1;
                         IsLoading = false;
                     };
                     // The worker is started from the UI thread, so RunWorkerCompleted is raised
