@@ -488,9 +488,9 @@ namespace TELREBEX.Base.ViewModels.service
                     return;
                 }
                 //时间戳的开始时间
-                DateTime startTime = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
+                DateTime startTime = new System.DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
                 //获取时间戳
-                long pickUpDate = (this.PickupDate.Value.Ticks - startTime.Ticks) / 10000;
+                long pickUpDate = (this.PickupDate.Value.ToUniversalTime().Ticks - startTime.Ticks) / 10000;
                 // Property names are written lower-case with underscores to match the fields that
                 // the addOrUpdate endpoint reads. Null optional values are serialized as JSON
                 // nulls rather than left out.
