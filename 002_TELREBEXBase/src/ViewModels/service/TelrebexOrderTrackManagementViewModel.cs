@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows;
@@ -94,7 +95,7 @@ namespace TELREBEX.Base.ViewModels.service
         public string TotalWeight
         {
             get { return _totalWeight; }
-            set { _totalWeight = value; RaisePropertyChanged("totalWeight"); }
+            set { _totalWeight = value; RaisePropertyChanged("TotalWeight"); }
         }
 
 
@@ -633,13 +634,13 @@ namespace TELREBEX.Base.ViewModels.service
                         case "业务日期":
                             if (StartTime != null)
                             {
-                                string strStartTime = StartTime.ToString();
+                                string strStartTime = StartTime.Value.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
                                 parameters.Add(strStartTime);
                                 QueryWhere += " and trunc(o.CREATE_DATE) >= to_date(?,'yyyy-mm-dd hh24:mi:ss') ";
                             }
                             if (EndTime != null)
                             {
-                                string strEndTime = EndTime.ToString();
+                                string strEndTime = EndTime.Value.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
                                 parameters.Add(strEndTime);
                                 QueryWhere += " and trunc(o.CREATE_DATE) <= to_date(?,'yyyy-mm-dd hh24:mi:ss') ";
                             }
@@ -647,13 +648,13 @@ namespace TELREBEX.Base.ViewModels.service
                         case "出库日期":
                             if (StartTime != null)
                             {
-                                string strStartTime = StartTime.ToString();
+                                string strStartTime = StartTime.Value.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
                                 parameters.Add(strStartTime);
                                 QueryWhere += " and trunc(o.OUT_DATE) >= to_date(?,'yyyy-mm-dd hh24:mi:ss') ";
                             }
                             if (EndTime != null)
                             {
-                                string strEndTime = EndTime.ToString();
+                                string strEndTime = EndTime.Value.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
                                 parameters.Add(strEndTime);
                                 QueryWhere += " and trunc(o.OUT_DATE) <= to_date(?,'yyyy-mm-dd hh24:mi:ss') ";
                             }
@@ -661,13 +662,13 @@ namespace TELREBEX.Base.ViewModels.service
                         case "签收日期":
                             if (StartTime != null)
                             {
-                                string strStartTime = StartTime.ToString();
+                                string strStartTime = StartTime.Value.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
                                 parameters.Add(strStartTime);
                                 QueryWhere += " and trunc(o.SIGN_DATE) >= to_date(?,'yyyy-mm-dd hh24:mi:ss') ";
                             }
                             if (EndTime != null)
                             {
-                                string strEndTime = EndTime.ToString();
+                                string strEndTime = EndTime.Value.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
                                 parameters.Add(strEndTime);
                                 QueryWhere += " and trunc(o.SIGN_DATE) <= to_date(?,'yyyy-mm-dd hh24:mi:ss') ";
                             }
@@ -792,15 +793,15 @@ where 1=1
                     SqlUtils.ConvertSql(string.Format(sql, QueryWhere), PageArgument.RowsStart, PageArgument.RowsEnd);
                 if (!string.IsNullOrEmpty(QuerySql))
                 {
+                    if (type == "1")
+                    {
+                        DataTable?.Clear();
+                    }
                     BackgroundWorker worker = new BackgroundWorker();
                     worker.DoWork += (sender, e) =>
                     {
                         try
                         {
-                            if (type == "1")
-                            {
-                                DataTable?.Clear();
-                            }
                             IsLoading = true;
                             DataTable dataTable = DataRequest.Query(QuerySql, parameters.ToArray(), DataColumnUtils.IsSelectedDefaultFalse, true);
                             e.Result = dataTable;
@@ -815,11 +816,11 @@ where 1=1
                         DataTable dataTable = (DataTable)e.Result;
                         if (dataTable != null)
                         {
-                            if (type == "1")
+                            if (type == "1" || DataTable == null)
                             {
                                 DataTable = dataTable;
                             }
-                            if (type == "2")
+                            else if (type == "2")
                             {
                                 foreach (DataRow item in dataTable.Rows)
                                 {
