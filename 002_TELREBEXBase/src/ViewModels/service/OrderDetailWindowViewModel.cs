@@ -1676,7 +1676,7 @@ namespace TELREBEX.Base.ViewModels.service
             ConsigneeDes = consigneeDes == null ? ConsigneeDes : consigneeDes;
             int? consigneeDesType = Converter.Convert<int?>(dic["desType"] == null ? null : dic["desType"]);
             ConsigneeDesType = consigneeDesType == null ? ConsigneeDesType : consigneeDesType;
-            if (!string.IsNullOrWhiteSpace(ConsigneeDes))
+            if (!string.IsNullOrWhiteSpace(ConsigneeDes) && (ConsigneeDesType == 1 || ConsigneeDesType == 2))
             {
                 DesTypeSelectionChanged();
             }
