@@ -234,16 +234,16 @@ namespace TELREBEX.Base.ViewModels.Finance
                 if (BeginDate.HasValue)
                 {
                     string beginDate = "";
-                    // Same culture-dependent trimming as the payment page: the last eight
-                    // characters (the time) are removed and "/" becomes "-".
-                    beginDate = BeginDate.ToString().Substring(0, BeginDate.ToString().Length - 8).Replace("/", "-").Trim();
+                    // Formatted as on the payment page: the date part alone as yyyy-MM-dd,
+                    // whatever the current culture.
+                    beginDate = BeginDate.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                     parameters.Add(beginDate);
                     where += " and trunc(t.modify_date)>=to_date(?,'yyyy-MM-dd')";
                 }
                 if (EndDate.HasValue)
                 {
                     string endDate = "";
-                    endDate = EndDate.ToString().Substring(0, EndDate.ToString().Length - 8).Replace("/", "-").Trim();
+                    endDate = EndDate.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                     parameters.Add(endDate);
                     where += " and trunc(t.modify_date)<=to_date(?,'yyyy-MM-dd')";
                 }

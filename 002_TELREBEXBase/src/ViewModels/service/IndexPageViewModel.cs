@@ -1372,26 +1372,26 @@ namespace TELREBEX.Base.ViewModels.service
 
                 if (CheckInBeginDate != null)
                 {
-                    var res = CheckInBeginDate.ToString();
+                    var res = CheckInBeginDate.Value.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
                     parameters.Add(res);
                     sql += "and trunc(o.STORAGE_DATE) >= to_date(?,'YYYY-MM-DD HH24:MI:SS') ";
                 }
                 if (CheckInEndDate != null)
                 {
-                    var res = CheckInEndDate.ToString();
+                    var res = CheckInEndDate.Value.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
                     parameters.Add(res);
                     sql += " and trunc(o.STORAGE_DATE) <= to_date(?,'YYYY-MM-DD HH24:MI:SS') ";
                 }
                 if (CheckOutBeginDate != null)
                 {
-                    var res = CheckOutBeginDate.ToString();
+                    var res = CheckOutBeginDate.Value.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
 
                     parameters.Add(res);
                     sql += " and trunc(o.out_date) >= to_date(?,'yyyy-mm-dd hh24:mi:ss') ";
                 }
                 if (CheckOutEndDate != null)
                 {
-                    var res = CheckOutEndDate.ToString();
+                    var res = CheckOutEndDate.Value.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
                     parameters.Add(res);
                     sql += " and trunc(o.out_date) <= to_date(?,'YYYY-MM-DD HH24:MI:SS') ";
                 }

@@ -1098,13 +1098,13 @@ namespace TELREBEX.Base.ViewModels.service
                 }
                 if (CheckInBeginDate != null)
                 {
-                    string checkInBegin = CheckInBeginDate.ToString();
+                    string checkInBegin = CheckInBeginDate.Value.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
                     parameters.Add(checkInBegin);
                     Builder += "and trunc(o.STORAGE_DATE) >= to_date(?,'YYYY-MM-DD HH24:MI:SS') ";
                 }
                 if (CheckInEndDate != null)
                 {
-                    string checkInEnd = CheckInEndDate.ToString();
+                    string checkInEnd = CheckInEndDate.Value.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
                     parameters.Add(checkInEnd);
                     Builder += " and trunc(o.STORAGE_DATE) <= to_date(?,'YYYY-MM-DD HH24:MI:SS') ";
 
@@ -1112,14 +1112,14 @@ namespace TELREBEX.Base.ViewModels.service
                 }
                 if (CheckOutBeginDate != null)
                 {
-                    string checkOutBegin = CheckOutBeginDate.ToString();
+                    string checkOutBegin = CheckOutBeginDate.Value.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
                     parameters.Add(checkOutBegin);
                     Builder += " and trunc(o.out_date) >= to_date(?,'yyyy-mm-dd hh24:mi:ss') ";
 
                 }
                 if (CheckOutEndDate != null)
                 {
-                    string checkOutEnd = CheckOutEndDate.ToString();
+                    string checkOutEnd = CheckOutEndDate.Value.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
                     parameters.Add(checkOutEnd);
                     Builder += " and trunc(o.out_date) <= to_date(?,'YYYY-MM-DD HH24:MI:SS') ";
 

@@ -611,7 +611,7 @@ namespace TELREBEX.Base.ViewModels.service
                 }
                 if (BeginDate != null)
                 {
-                    string begin = BeginDate.ToString();
+                    string begin = BeginDate.Value.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
                     parameters.Add($"{begin}");
                     // trunc drops the time of day from the box date, so a box created late on the
                     // end day still matches the end date.
@@ -619,7 +619,7 @@ namespace TELREBEX.Base.ViewModels.service
                 }
                 if (EndDate != null)
                 {
-                    string end = EndDate.ToString();
+                    string end = EndDate.Value.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
                     parameters.Add($"{end}");
                     condition += " and trunc(pl.create_date) <= to_date(?,'yyyy-mm-dd hh24:mi:ss') ";
                 }
