@@ -812,15 +812,15 @@ namespace TELREBEX.Base.ViewModels.Finance
                 string QuerySql = SqlUtils.ConvertSql(string.Format(sql, sqlFormat),PageArgument.RowsStart,PageArgument.RowsEnd);
                 if (!string.IsNullOrEmpty(QuerySql))
                 {
+                    if (type == "1")
+                    {
+                        DataList?.Clear();
+                    }
                     BackgroundWorker worker = new BackgroundWorker();
                     worker.DoWork += (sender, e) =>
                     {
                         try
                         {
-                            if (type == "1")
-                            {
-                                DataList?.Clear();
-                            }
                             IsLoading = true;
                             DataTable dataTable = DataRequest.Query(QuerySql, parameters.ToArray(), Common.Utils.DataColumnUtils.IsSelectedDefaultFalse, true);
                             e.Result = dataTable;

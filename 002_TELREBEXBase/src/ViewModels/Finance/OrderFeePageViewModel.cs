@@ -1787,15 +1787,15 @@ namespace TELREBEX.Base.ViewModels.Finance
 
                 if (!string.IsNullOrEmpty(QuerySql))
                 {
+                    if (type == "1")
+                    {
+                        DataList?.Clear();
+                    }
                     BackgroundWorker backgroundWorker = new BackgroundWorker();
                     backgroundWorker.DoWork += (sender, e) =>
                     {
                         try
                         {
-                            if (type == "1")
-                            {
-                                DataList?.Clear();
-                            }
                             IsLoading = true;
                             DataTable dataTable = DataAccess.DataRequest.Query(QuerySql, parameters.ToArray(), new DataColumn[] { DataColumnUtils.IsSelectedDefaultFalse, DataColumnUtils.CHECK_RESULT }, true);
 

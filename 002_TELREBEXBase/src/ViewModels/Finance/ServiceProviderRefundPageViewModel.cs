@@ -335,12 +335,12 @@ namespace TELREBEX.Base.ViewModels.Finance
 
                 if (sql != null && sql != "")
                 {
+                    DataTable?.Clear();
                     var work = new BackgroundWorker();
                     work.DoWork += (sender, e) =>
                     {
                         try
                         {
-                            DataTable?.Clear();
                             IsLoading = true;
                             DataTable data = DataRequest.Query(sql, parameters.ToArray(), DataColumnUtils.IsSelectedDefaultFalse, true);
                             e.Result = data;

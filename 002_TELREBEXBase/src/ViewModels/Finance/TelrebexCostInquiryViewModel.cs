@@ -1204,17 +1204,17 @@ namespace TELREBEX.Base.ViewModels.Finance
 
                 if (!string.IsNullOrEmpty(QuerySql))
                 {
+                    // For a fresh query the old rows are cleared before fetching. The new
+                    // table then replaces DataList in the completed handler.
+                    if (type == "1")// 当是查询时，先清除在查询
+                    {
+                        this.DataList?.Clear();
+                    }
                     BackgroundWorker worker = new BackgroundWorker();
                     worker.DoWork += (sender, e) =>
                     {
                         try
                         {
-                            // For a fresh query the old rows are cleared before fetching. The new
-                            // table then replaces DataList in the completed handler.
-                            if (type == "1")// 当是查询时，先清除在查询
-                            {
-                                this.DataList?.Clear();
-                            }
                             this.IsLoading = true;
                             // If the request throws, the message is shown and e.Result stays null.
                             // The completed handler then skips the update and only turns IsLoading

@@ -1624,18 +1624,17 @@ namespace TELREBEX.Base.ViewModels.Finance
                 // empty, nothing runs and the current list stays as it is.
                 if (!string.IsNullOrEmpty(QuerySql))
                 {
+                    // Only a fresh query clears the table. A next-page query keeps the
+                    // loaded rows so that the completion handler can append to them.
+                    if (type == "1")//首次查询直接清空
+                    {
+                        DataList?.Clear();
+                    }
                     BackgroundWorker bw = new BackgroundWorker();
                     bw.DoWork += (sender, e) =>
                     {
                         try
                         {
-                            // Only a fresh query clears the table. A next-page query keeps the
-                            // loaded rows so that the completion handler can append to them.
-                            if (type == "1")//首次查询直接清空
-                            {
-                                DataList?.Clear();
-                            }
-
                             IsLoading = true;
 
                             // The placeholders in wherestr and the entries in parameters are added

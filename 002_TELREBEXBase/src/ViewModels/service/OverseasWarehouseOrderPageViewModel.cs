@@ -1257,16 +1257,15 @@ namespace TELREBEX.Base.ViewModels.service
                 string QuerySql = SqlUtils.ConvertSql(string.Format(Sql, Builder), PageArgument.RowsStart, PageArgument.RowsEnd);
                 if (!string.IsNullOrEmpty(QuerySql))
                 {
+                    if (type == "1")
+                    {
+                        DataTable?.Clear();
+                    }
                     BackgroundWorker worker = new BackgroundWorker();
                     worker.DoWork += (object sender, DoWorkEventArgs e) =>
                     {
                         try
                         {
-                            if (type == "1")
-                            {
-                                DataTable?.Clear();
-
-                            }
                             IsLoading = true;
                             var Data = DataRequest.Query(QuerySql, parameters.ToArray(), DataColumnUtils.IsSelectedDefaultFalse, true);
 

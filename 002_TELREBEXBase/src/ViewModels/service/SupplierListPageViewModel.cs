@@ -674,17 +674,17 @@ namespace TELREBEX.Base.ViewModels.service
                 var QuerySql = SqlUtils.ConvertSql(strSql, PageArgument.RowsStart, PageArgument.RowsEnd);
                 if (!string.IsNullOrEmpty(QuerySql))
                 {
+                    // A fresh query empties the old rows first, so the grid is blank while
+                    // the new data loads.
+                    if (type == "1")
+                    {
+                        DataTable?.Clear();
+                    }
                     var worker = new BackgroundWorker();
                     worker.DoWork += (sender, e) =>
                     {
                         try
                         {
-                            // A fresh query empties the old rows first, so the grid is blank while
-                            // the new data loads.
-                            if (type == "1")
-                            {
-                                DataTable?.Clear();
-                            }
                             IsLoading = true;
                             DataTable data = DataRequest.Query(QuerySql, parameters.ToArray(), DataColumnUtils.IsSelectedDefaultFalse, true);
                             e.Result = data;
