@@ -835,11 +835,11 @@ namespace TELREBEX.Base.ViewModels.Finance
                         DataTable dataTable = (DataTable)e.Result;
                         if (dataTable != null)
                         {
-                            if (type == "1")
+                            if (type == "1" || DataList == null)
                             {
                                 DataList = dataTable;
                             }
-                            if (type == "2")
+                            else if (type == "2")
                             {
                                 foreach (var item in dataTable.Rows)
                                 {

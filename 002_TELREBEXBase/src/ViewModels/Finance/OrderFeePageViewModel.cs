@@ -1811,12 +1811,12 @@ namespace TELREBEX.Base.ViewModels.Finance
                         var dataTable = e.Result as DataTable;
                         if (dataTable != null)
                         {
-                            if (type == "1")
+                            if (type == "1" || DataList == null)
                             {
                                 DataList = dataTable;
                             }
 
-                            if (type == "2")
+                            else if (type == "2")
                             {
                                 foreach (DataRow item in dataTable.Rows)
                                 {

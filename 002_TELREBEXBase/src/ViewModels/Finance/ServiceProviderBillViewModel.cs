@@ -525,12 +525,12 @@ namespace TELREBEX.Base.ViewModels.Finance
                         DataTable dataTables = (DataTable)e.Result;
                         if (dataTables != null)
                         {
-                            if (type == "1")
+                            if (type == "1" || DataTable == null)
                             {
                                 this.DataTable = dataTables;
                             }
 
-                            if (type == "2")
+                            else if (type == "2")
                             {
                                 foreach (DataRow dataRow in dataTables.Rows)
                                 {

@@ -1232,11 +1232,11 @@ namespace TELREBEX.Base.ViewModels.Finance
                         DataTable list = (DataTable)e.Result;
                         if (list != null)
                         {
-                            if (type == "1")
+                            if (type == "1" || DataList == null)
                             {
                                 this.DataList = list;
                             }
-                            if (type == "2")
+                            else if (type == "2")
                             {
                                 // Appending by ItemArray copies values into new rows of the
                                 // existing table. This relies on each batch having the same column

@@ -1658,12 +1658,12 @@ namespace TELREBEX.Base.ViewModels.Finance
                         DataTable source = (DataTable)e.Result;
                         if (source != null)
                         {
-                            if (type == "1")//首次查询
+                            if (type == "1" || DataList == null)//首次查询
                             {
                                 DataList = source;
                             }
 
-                            if (type == "2")//添加下一页
+                            else if (type == "2")//添加下一页
                             {
                                 // Rows are appended by ItemArray, so the new block must have the
                                 // same column order as DataList. Both come from the same select,

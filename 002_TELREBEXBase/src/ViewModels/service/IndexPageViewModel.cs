@@ -1547,11 +1547,11 @@ namespace TELREBEX.Base.ViewModels.service
                         var result = (DataTable)e.Result;
                         if (result != null)
                         {
-                            if (type == "1")
+                            if (type == "1" || DataTable == null)
                             {
                                 DataTable = result;
                             }
-                            if (type == "2")
+                            else if (type == "2")
                             {
                                 foreach (DataRow row in result.Rows)
                                 {

@@ -1282,12 +1282,12 @@ namespace TELREBEX.Base.ViewModels.service
 
                         if (Data != null)
                         {
-                            if (type == "1")
+                            if (type == "1" || DataTable == null)
                             {
                                 DataTable = Data;
 
                             }
-                            if (type == "2")
+                            else if (type == "2")
                             {
                                 foreach (DataRow dr in Data.Rows)
                                 {

@@ -701,14 +701,14 @@ namespace TELREBEX.Base.ViewModels.service
                         var dataTable = (DataTable)e.Result;
                         if (dataTable != null)
                         {
-                            if (type == "1")
+                            if (type == "1" || DataTable == null)
                             {
                                 DataTable = dataTable;
                             }
                             // A "2" query adds the new batch to the rows already shown, copying
                             // values by ItemArray, so the new columns must come in the same order
                             // as the columns in the grid's table.
-                            if (type == "2")
+                            else if (type == "2")
                             {
                                 foreach (DataRow dr in dataTable.Rows)
                                 {
