@@ -310,11 +310,11 @@ namespace TELREBEX.Base.ViewModels.Finance
                     parameters.Add(ServiceProviderId);
                     where += " and t.service_provider_id = ?";
                 }
-                where += "   and rownum<=100  order by t.service_provider_id desc";
+                where += "  order by t.service_provider_id desc";
 
                 // remainamount is computed in SQL as amount minus refund_amount.
                 var sql = string.Format($@"
-                       select t.id,
+                       select * from (select t.id,
                        sp.name provider_name,
                        t.service_provider_id,
                        t.batch_num, 
@@ -330,7 +330,7 @@ namespace TELREBEX.Base.ViewModels.Finance
                       (t.amount - t.refund_amount) remainamount
                   from T_SERVICE_PROVIDER_REFUND t left join t_service_provider sp
                        on t.service_provider_id = sp.id
-                        where 1=1  {where}  ");
+                        where 1=1  {where}) where rownum<=100  ");
 
 
                 if (sql != null && sql != "")
