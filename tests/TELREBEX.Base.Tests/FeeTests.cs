@@ -38,6 +38,11 @@ namespace TELREBEX.Base.Tests
 
             // the main wallet's balance, asked of /fm/findPayAccount with the account the client pays from
             Assert.Equal(12.5m, type.GetMethod("GetRemainAmount").Invoke(vm, new object[] { null }));
+
+            // picking the main wallet as pay method, with no line selected, shows that balance
+            type.GetProperty("PayMethod").SetValue(vm, 0);
+            type.GetMethod("PayMethodChange").Invoke(vm, null);
+            Assert.Equal("12.5", type.GetProperty("RemainAmountText").GetValue(vm));
         }
     }
 }
