@@ -22,9 +22,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
-using NetDataRow = System.Data.DataRow;
-using NetDataTable = System.Data.DataTable;
-using NetDataRowView = System.Data.DataRowView;
 
 namespace TELREBEX.Base.ViewModels.service
 {
@@ -948,8 +945,8 @@ namespace TELREBEX.Base.ViewModels.service
         /// <summary>
         /// 箱子列表
         /// </summary>
-        private NetDataTable _itemBoxsData;
-        public NetDataTable ItemBoxsData
+        private DataTable _itemBoxsData;
+        public DataTable ItemBoxsData
         {
             get { return _itemBoxsData; }
             set
@@ -962,8 +959,8 @@ namespace TELREBEX.Base.ViewModels.service
         /// <summary>
         /// 点击箱子时的行
         /// </summary>
-        private NetDataRowView _boxRow;
-        public NetDataRowView BoxRow
+        private DataRowView _boxRow;
+        public DataRowView BoxRow
         {
             get { return _boxRow; }
             set
@@ -977,28 +974,28 @@ namespace TELREBEX.Base.ViewModels.service
         /// <summary>
         /// SKU列表
         /// </summary>
-        private NetDataTable _itemSKUData;
-        public NetDataTable ItemSKUData { get { return _itemSKUData; } set { _itemSKUData = value; RaisePropertyChanged("ItemSKUData"); } }
+        private DataTable _itemSKUData;
+        public DataTable ItemSKUData { get { return _itemSKUData; } set { _itemSKUData = value; RaisePropertyChanged("ItemSKUData"); } }
 
         /// <summary>
         /// 选中的SKU行
         /// </summary>
-        private NetDataRowView _skuRow;
-        public NetDataRowView SkuRow { get { return _skuRow; } set { _skuRow = value; RaisePropertyChanged("SkuRow"); } }
+        private DataRowView _skuRow;
+        public DataRowView SkuRow { get { return _skuRow; } set { _skuRow = value; RaisePropertyChanged("SkuRow"); } }
 
         /// <summary>
         /// 附件数据
         /// </summary>
-        private NetDataTable _enclosureData;
-        public NetDataTable EnclosureData { get { return _enclosureData; } set { _enclosureData = value; RaisePropertyChanged("EnclosureData"); } }
+        private DataTable _enclosureData;
+        public DataTable EnclosureData { get { return _enclosureData; } set { _enclosureData = value; RaisePropertyChanged("EnclosureData"); } }
         /// <summary>
         /// 附件行
         /// </summary>
-        private NetDataRowView _enclosureRow;
-        public NetDataRowView EnclosureRow { get { return _enclosureRow; } set { _enclosureRow = value; RaisePropertyChanged("EnclosureRow"); } }
+        private DataRowView _enclosureRow;
+        public DataRowView EnclosureRow { get { return _enclosureRow; } set { _enclosureRow = value; RaisePropertyChanged("EnclosureRow"); } }
 
-        public Dictionary<string, NetDataTable> _skuMap;
-        public Dictionary<string, NetDataTable> SkuMap { get { return _skuMap; } set { _skuMap = value; RaisePropertyChanged("SkuMap"); } }
+        public Dictionary<string, DataTable> _skuMap;
+        public Dictionary<string, DataTable> SkuMap { get { return _skuMap; } set { _skuMap = value; RaisePropertyChanged("SkuMap"); } }
 
         /// <summary>
         /// 是否显示新增按钮
@@ -1063,14 +1060,14 @@ namespace TELREBEX.Base.ViewModels.service
         /// <summary>
         /// 操作日志数据
         /// </summary>
-        private NetDataTable _logListData;
-        public NetDataTable LogListData { get { return _logListData; } set { _logListData = value; RaisePropertyChanged("LogListData"); } }
+        private DataTable _logListData;
+        public DataTable LogListData { get { return _logListData; } set { _logListData = value; RaisePropertyChanged("LogListData"); } }
 
         /// <summary>
         /// 操作日志选中
         /// </summary>
-        private NetDataRowView _logRow;
-        public NetDataRowView LogRow { get { return _logRow; } set { _logRow = value; RaisePropertyChanged("LogRow"); } }
+        private DataRowView _logRow;
+        public DataRowView LogRow { get { return _logRow; } set { _logRow = value; RaisePropertyChanged("LogRow"); } }
 
         #region ///// APIM  /////
         /// <summary>
@@ -1356,8 +1353,8 @@ namespace TELREBEX.Base.ViewModels.service
         }
 
 
-        private NetDataTable _ordertrackingData;
-        public NetDataTable OrdertrackingData
+        private DataTable _ordertrackingData;
+        public DataTable OrdertrackingData
         {
             get { return _ordertrackingData; }
             set { _ordertrackingData = value; RaisePropertyChanged("OrdertrackingData"); }
@@ -1366,8 +1363,8 @@ namespace TELREBEX.Base.ViewModels.service
         /// <summary>
         /// 选中的跟踪行
         /// </summary>
-        private NetDataRowView _ordertrackingRow;
-        public NetDataRowView OrdertrackingRow
+        private DataRowView _ordertrackingRow;
+        public DataRowView OrdertrackingRow
         {
             get { return _ordertrackingRow; }
             set { _ordertrackingRow = value; RaisePropertyChanged("OrdertrackingRow"); }
@@ -1400,7 +1397,7 @@ namespace TELREBEX.Base.ViewModels.service
             int VolumetricWeightRatioInitialValue = 100;
             if (SkuMap == null)
             {
-                SkuMap = new Dictionary<string, NetDataTable>();
+                SkuMap = new Dictionary<string, DataTable>();
             }
             NoDisplayRestrictedField = VisibilityModel.VISIBLE;
             IsHiddenOrderTrackCommand = VisibilityModel.COLLAPSED;
@@ -1582,12 +1579,12 @@ namespace TELREBEX.Base.ViewModels.service
                 {
                     var data = result.Data;
                     var packingLists = ((JArray)data["packingLists"]).ToObject<List<Dictionary<string, object>>>();
-                    SkuMap = new Dictionary<string, NetDataTable>();
+                    SkuMap = new Dictionary<string, DataTable>();
                     ItemBoxsData.Rows.Clear();
                     ItemSKUData = InitSkuDataTable();
                     foreach (var it in packingLists)
                     {
-                        NetDataRow row = ItemBoxsData.NewRow();
+                        DataRow row = ItemBoxsData.NewRow();
                         row["ID"] = null;
                         row["ORDER_ID"] = Id;
                         string packingNo = Converter.Convert<string>(it["packingNo"] == null ? "" : it["packingNo"]);
@@ -1608,10 +1605,10 @@ namespace TELREBEX.Base.ViewModels.service
                         row["STATUS"] = Converter.Convert<int?>(1);
                         ItemBoxsData.Rows.Add(row);
                         var cargoLists = ((JArray)it["cargoList"]).ToObject<List<Dictionary<string, object>>>();
-                        NetDataTable boxSkuTable = InitSkuDataTable();
+                        DataTable boxSkuTable = InitSkuDataTable();
                         foreach (var skuRow in cargoLists)
                         {
-                            NetDataRow skuNetRow = boxSkuTable.NewRow();
+                            DataRow skuNetRow = boxSkuTable.NewRow();
                             skuNetRow["ID"] = null;
                             skuNetRow["PACKING_LIST_ID"] = null;
                             skuNetRow["SKU"] = Converter.Convert<string>(skuRow["sku"] == null ? "" : skuRow["sku"]);
@@ -2321,7 +2318,7 @@ namespace TELREBEX.Base.ViewModels.service
                         {
                             for (int i = ItemBoxsData.Rows.Count - 1; i >= 0; i--)
                             {
-                                NetDataRow eachBox = ItemBoxsData.Rows[i];
+                                DataRow eachBox = ItemBoxsData.Rows[i];
                                 if (i == 0)
                                 {
                                     eachBox["IsSelected"] = true;
@@ -2626,7 +2623,7 @@ namespace TELREBEX.Base.ViewModels.service
                 return;
             }
             #endregion
-            NetDataRow dataRow = ItemSKUData.NewRow();
+            DataRow dataRow = ItemSKUData.NewRow();
             dataRow["BOX_NUM"] = boxNum;
             ItemSKUData.Rows.Add(dataRow);
         }
@@ -2636,15 +2633,15 @@ namespace TELREBEX.Base.ViewModels.service
         /// </summary>
         public void DeleteSKULine()
         {
-            List<NetDataRow> delList = new List<NetDataRow>();
-            foreach (NetDataRow dataRow in ItemSKUData.Rows)
+            List<DataRow> delList = new List<DataRow>();
+            foreach (DataRow dataRow in ItemSKUData.Rows)
             {
                 if (dataRow["IsSelected"].Equals("True"))
                 {
                     delList.Add(dataRow);
                 }
             }
-            foreach (NetDataRow dataRow in delList)
+            foreach (DataRow dataRow in delList)
             {
                 ItemSKUData.Rows.Remove(dataRow);
             }
@@ -2667,7 +2664,7 @@ namespace TELREBEX.Base.ViewModels.service
                 return "U" + 1.ToString().PadLeft(6, '0');
             }
             List<int> boxNums = new List<int>();
-            foreach (NetDataRow row in ItemBoxsData.Rows)
+            foreach (DataRow row in ItemBoxsData.Rows)
             {
                 if (!string.IsNullOrEmpty(row["PACKING_NO"] == null ? "" : row["PACKING_NO"].ToString()))
                 {
@@ -2700,7 +2697,7 @@ namespace TELREBEX.Base.ViewModels.service
         /// </summary>
         public void AddBoxsLine()
         {
-            NetDataRow dataRow = ItemBoxsData.NewRow();
+            DataRow dataRow = ItemBoxsData.NewRow();
             dataRow["PACKING_NO"] = GeneratingBoxNum();
             dataRow["RESERVATION_NUM"] = TelrebexReservationNum;
             ItemBoxsData.Rows.Add(dataRow);
@@ -2713,7 +2710,7 @@ namespace TELREBEX.Base.ViewModels.service
         {
             for (int i = ItemBoxsData.Rows.Count - 1; i >= 0; i--)
             {
-                NetDataRow dataRow = ItemBoxsData.Rows[i];
+                DataRow dataRow = ItemBoxsData.Rows[i];
                 if (dataRow["IsSelected"].Equals("True"))
                 {
                     #region 删除校验
@@ -3063,15 +3060,15 @@ namespace TELREBEX.Base.ViewModels.service
         private List<object> BoxItemData()
         {
             List<object> boxItemList = new List<object>();
-            foreach (NetDataRow dataRow in ItemBoxsData.Rows)
+            foreach (DataRow dataRow in ItemBoxsData.Rows)
             {
                 List<object> cargoList = new List<object>();
                 if (SkuMap.ContainsKey(dataRow["PACKING_NO"].ToString()))
                 {
-                    NetDataTable itemTable = SkuMap[dataRow["PACKING_NO"].ToString()];
+                    DataTable itemTable = SkuMap[dataRow["PACKING_NO"].ToString()];
                     if (itemTable != null && itemTable.Rows.Count > 0)
                     {
-                        foreach (NetDataRow row in itemTable.Rows)
+                        foreach (DataRow row in itemTable.Rows)
                         {
                             var item = new
                             {
@@ -3139,7 +3136,7 @@ namespace TELREBEX.Base.ViewModels.service
                 return null;
             }
             List<object> enclosureList = new List<object>();
-            foreach (NetDataRow row in EnclosureData.Rows)
+            foreach (DataRow row in EnclosureData.Rows)
             {
                 var enclosure = new
                 {
@@ -3678,7 +3675,7 @@ namespace TELREBEX.Base.ViewModels.service
                 EnclosureData = DataRequest.Query(sql, DataColumnUtils.IsSelectedDefaultFalse, DataColumnUtils.Create("PATH_S", ""));
                 if (EnclosureData != null && EnclosureData.Rows.Count > 0)
                 {
-                    foreach (NetDataRow row in EnclosureData.Rows)
+                    foreach (DataRow row in EnclosureData.Rows)
                     {
                         if (row["PATH"] != null && !string.IsNullOrEmpty(row["PATH"].ToString()))
                         {
@@ -3752,7 +3749,7 @@ namespace TELREBEX.Base.ViewModels.service
             var result = DataRequest.Post<string>("/order/attachment/add", jsonStr, 300000);
             if (result.Status == "success")
             {
-                NetDataRow row = EnclosureData.NewRow();
+                DataRow row = EnclosureData.NewRow();
                 row["NAME"] = name;
                 string lurl = Converter.Convert<string>(result.Data);
                 row["PATH"] = lurl;
@@ -3900,15 +3897,15 @@ namespace TELREBEX.Base.ViewModels.service
         /// </summary>
         private void DeleteFile()
         {
-            List<NetDataRow> delList = new List<NetDataRow>();
-            foreach (NetDataRow dataRow in EnclosureData.Rows)
+            List<DataRow> delList = new List<DataRow>();
+            foreach (DataRow dataRow in EnclosureData.Rows)
             {
                 if (dataRow["IsSelected"].Equals("True"))
                 {
                     delList.Add(dataRow);
                 }
             }
-            foreach (NetDataRow dataRow in delList)
+            foreach (DataRow dataRow in delList)
             {
                 EnclosureData.Rows.Remove(dataRow);
             }
