@@ -381,7 +381,7 @@ namespace TELREBEX.Base.ViewModels.Finance
         {
             try
             {
-                string hinFBAg = "";
+                string hint = "";
                 // Carrier must be chosen first because every imported row is stamped with
                 // ServiceProviderId.
                 if (ServiceProviderId == null)
@@ -497,12 +497,12 @@ namespace TELREBEX.Base.ViewModels.Finance
                                         // in the returned dictionary.
                                         if (dico["WAYBILL_NUM"] == null)
                                         {
-                                            // hinFBAg is a captured string shared by all
+                                            // hint is a captured string shared by all
                                             // iterations; += is not atomic, so every append takes
                                             // the SaveList lock.
                                             lock (SaveList)
                                             {
-                                                hinFBAg += (item.SERVICEPROVIDER_NUMBER.ToString().Trim()) + Language.Get("Lang.Alert.NotExist", "Lang.ServiceProviderNumber") + "\r\n";
+                                                hint += (item.SERVICEPROVIDER_NUMBER.ToString().Trim()) + Language.Get("Lang.Alert.NotExist", "Lang.ServiceProviderNumber") + "\r\n";
                                             }
                                             // A line with no matching order is left out of
                                             // SaveList and only reported in the hint text.
@@ -522,7 +522,7 @@ namespace TELREBEX.Base.ViewModels.Finance
                                         {
                                             lock (SaveList)
                                             {
-                                                hinFBAg += item.SERVICEPROVIDER_NUMBER.ToString() + Language.Get("Lang.ServiceBillExists") + ":" + dik["BILL_NUM"].ToString().Trim() + Language.Get("Lang.DeleteIfNecessary") + "\r\n";
+                                                hint += item.SERVICEPROVIDER_NUMBER.ToString() + Language.Get("Lang.ServiceBillExists") + ":" + dik["BILL_NUM"].ToString().Trim() + Language.Get("Lang.DeleteIfNecessary") + "\r\n";
                                             }
                                         }
 
@@ -550,9 +550,8 @@ namespace TELREBEX.Base.ViewModels.Finance
                                             model.DIFF_WEIGHT = servicePvderWeight - weight;
                                             model.COMPARISON_RESULT = 0;
                                         }
-                                        catch (Exception qweqwe)
+                                        catch (Exception)
                                         {
-                                            string msg = qweqwe.Message;
                                             throw;
                                         }
                                     }
@@ -568,12 +567,11 @@ namespace TELREBEX.Base.ViewModels.Finance
                                         SaveList.Add(model);
                                     }
                                 }
-                                catch (Exception wtf)
+                                catch (Exception ex)
                                 {
-                                    string msg2 = wtf.Message;
                                     lock (SaveList)
                                     {
-                                        hinFBAg += item.SERVICEPROVIDER_NUMBER + ": " + msg2 + "\r\n";
+                                        hint += item.SERVICEPROVIDER_NUMBER + ": " + ex.Message + "\r\n";
                                     }
                                 }
                             });
@@ -585,9 +583,9 @@ namespace TELREBEX.Base.ViewModels.Finance
                         };
                         backgroundWorker.RunWorkerCompleted += (sender, e) =>
                         {
-                            if (!string.IsNullOrEmpty(hinFBAg))
+                            if (!string.IsNullOrEmpty(hint))
                             {
-                                new TextWindow() { Text = hinFBAg }.ShowDialog();
+                                new TextWindow() { Text = hint }.ShowDialog();
                             }
                             // The result replaces the table built by Query above, so rows loaded
                             // from a saved bill are dropped once the import finishes.
