@@ -69,18 +69,11 @@ namespace TELREBEX.Base.Utils
                     foreach (int j in columns)
                     {
                         // Empty sheet rows are skipped above; a cell read that fails throws to the caller.
-                        try
+                        dr[j] = GetValueType(sheet.GetRow(i).GetCell(j));
+                        dr[j].ToString();
+                        if (dr[j] != null && dr[j].ToString() != string.Empty)
                         {
-                            dr[j] = GetValueType(sheet.GetRow(i).GetCell(j));
-                            dr[j].ToString();
-                            if (dr[j] != null && dr[j].ToString() != string.Empty)
-                            {
-                                hasValue = true;
-                            }
-                        }
-                        catch
-                        {
-                            throw;
+                            hasValue = true;
                         }
                     }
                     // Rows in which every cell is empty are skipped.
