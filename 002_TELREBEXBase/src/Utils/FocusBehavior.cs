@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Input;
@@ -24,8 +23,7 @@ namespace TELREBEX.Base.Utils
 
                         // Focus handlers are attached once per element, on the first change; the
                         // table holds each attached element only weakly.
-                        RoutedEventHandler existing;
-                        if (!handlers.TryGetValue(uie, out existing))
+                        if (!handlers.TryGetValue(uie, out _))
                             Attach(uie);
 
                         // Only true moves focus; false or null never takes focus away.
