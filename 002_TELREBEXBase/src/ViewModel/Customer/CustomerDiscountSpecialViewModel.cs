@@ -139,9 +139,9 @@ namespace TELREBEX.Base.ViewModel.Customer
                     var w = (double?)item["waterbagDiscount"];
                     // Stored discounts are fractions and the grid shows percentages, e.g. 0.85
                     // shows as 85. A null stays null through the multiply.
-                    dr["FILEDISCOUNT"] = (object)((double?)f * 100) ?? DBNull.Value;
-                    dr["PAKAGEDISCOUNT"] = (object)((double?)p * 100) ?? DBNull.Value;
-                    dr["WATERBAGDISCOUNT"] = (object)((double?)w * 100) ?? DBNull.Value;
+                    dr["FILEDISCOUNT"] = (object)(f * 100) ?? DBNull.Value;
+                    dr["PAKAGEDISCOUNT"] = (object)(p * 100) ?? DBNull.Value;
+                    dr["WATERBAGDISCOUNT"] = (object)(w * 100) ?? DBNull.Value;
                     DataTable.Rows.Add(dr);
                 }
             }
