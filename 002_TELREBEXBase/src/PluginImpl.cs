@@ -294,12 +294,9 @@ namespace TELREBEX.Base
                         {
                             rootManagerMenu.Items.Add(new Menu { Name = Language.Get("Lang.MainMenuItem.RoleAuthority"), Runner = new Runner { Link = "pack://application:,,,/TELREBEX.Base;component/Views/Sys/RolePermissionsListPage.xaml" } });
                         }
-                        // Any settings code, write or read, adds both the role permission page and
-                        // the system settings page. The role page is then de-duplicated if W_Role
-                        // or R_Role also matched.
+                        // Any settings code, write or read, adds the system settings page.
                         if (item.ToString() == "W_AutoTrackingConfig" || item.ToString() == "W_TrackingStatusConfig" || item.ToString() == "W_ExchangeRate" || item.ToString() == "R_AutoTrackingConfig" || item.ToString() == "R_TrackingStatusConfig" || item.ToString() == "R_ExchangeRate")//系统设置
                         {
-                            rootManagerMenu.Items.Add(new Menu { Name = Language.Get("Lang.MainMenuItem.RoleAuthority"), Runner = new Runner { Link = "pack://application:,,,/TELREBEX.Base;component/Views/Sys/RolePermissionsListPage.xaml" } });
                             rootManagerMenu.Items.Add(new Menu { Name = Language.Get("Lang.MainMenuItem.SystemSetup"), Runner = new Runner { Link = "pack://application:,,,/TELREBEX.Base;component/Views/Sys/SystemSettingPage.xaml" } });
                         }
                     }

@@ -49,6 +49,27 @@ namespace TELREBEX.Base.Tests
         }
 
         [Fact]
+        public void AreaSettingMarksUnknownDestinationsAndSearchesTheWholeList()
+        {
+            Server.Execute("delete from t_area where price_id = 9001");
+            Server.Execute("delete from t_country where id between 9000 and 9999");
+            Server.Execute("insert into t_country (id, status, code, cname) values (9001, 1, 'XQ', ?)", "新区");
+            Server.Execute("insert into t_area (area_id, price_id, name) values (1, 9001, ?), (2, 9001, ?)", "新区", "火星");
+            var type = typeof(DataProvider).Assembly.GetType("TELREBEX.Base.ViewModels.FC.SupplierCostAreaSettingViewModel");
+            var vm = System.Activator.CreateInstance(type, true);
+            type.GetProperty("Id").SetValue(vm, 9001);
+            System.Func<DataTable> data = () => (DataTable)type.GetProperty("Data").GetValue(vm);
+
+            type.GetMethod("Query").Invoke(vm, null);
+            Assert.Equal(new[] { 1m, 0m }, data().Rows.Cast<DataRow>().OrderBy(r => r["AREA_ID"]).Select(r => (decimal)r["IS_VALID"]));
+
+            // a shorter search text finds again what a longer one left out
+            type.GetMethod("Search").Invoke(vm, new object[] { "新区x" });
+            type.GetMethod("Search").Invoke(vm, new object[] { "新" });
+            Assert.Equal(1, data().Rows.Count);
+        }
+
+        [Fact]
         public void RefundSearchTakesTheReturnNumberOfA34CharacterWaybill()
         {
             // each line of the refund page's number boxes is replaced by its return number when there is one

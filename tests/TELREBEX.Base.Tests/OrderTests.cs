@@ -26,6 +26,13 @@ namespace TELREBEX.Base.Tests
 
             Assert.Equal(new[] { 7003m, 7002m }, first.Rows.Cast<DataRow>().Select(r => (decimal)r["ID"]));
             Assert.Equal(new[] { 7001m }, next.Rows.Cast<DataRow>().Select(r => (decimal)r["ID"]));
+
+            // the number box: each typed number is a prefix bound as a parameter, so a quote in it stays text
+            var parameters = new System.Collections.Generic.List<object>();
+            var getLike = typeof(SqlUtils).GetMethod("getOracleSQLLike", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            var like = getLike.Invoke(null, new object[] { new System.Collections.Generic.List<string> { "W7002", "x' or 1=1 -- " }, "o.waybill_num", parameters });
+            var found = DataRequest.Query("select o.id from t_order o where o.id between 7000 and 7999 and (" + like + ")", parameters.ToArray());
+            Assert.Equal(new[] { 7002m }, found.Rows.Cast<DataRow>().Select(r => (decimal)r["ID"]));
         }
 
         [Fact]

@@ -23,8 +23,7 @@ namespace TELREBEX.Base.Data
                 new IntEntry() { Value = 7, Name = Language.Get("Lang.Enum.InboundStatus.7") },
                 new IntEntry() { Value = 8, Name = Language.Get("Lang.Enum.InboundStatus.8") }
             };
-            // The "none" entry has Value 0, the same as status 0, so reading Value alone cannot
-            // tell "none" from status 0.
+            // The "none" entry has no Value (null), unlike status 0.
             if (this.Optional)
             {
                 list.Insert(0, new IntEntry() { Name = Language.Get("Lang.None") });

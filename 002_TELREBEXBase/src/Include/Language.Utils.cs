@@ -106,7 +106,7 @@ namespace TELREBEX.Base.Include
             return sql;
         }
 
-        internal static object getOracleSQLLike(List<string> list, string field)
+        internal static object getOracleSQLLike(List<string> list, string field, List<object> parameters)
         {
             string condition = "";
             for (int i = 0, n = list.Count; i < n; i++)
@@ -121,10 +121,11 @@ namespace TELREBEX.Base.Include
                 {
                     condition = condition + field + "\n like ";
                 }
-                // Single quotes are doubled so that a value cannot end the SQL literal. The
-                // trailing % makes each term a prefix match, and a null entry becomes '%', which
-                // matches any non-null value.
-                condition = condition + "'" + (list[i] ?? "").Replace("'", "''") + "%'";
+                // Each term is bound as the next parameter, so the caller adds the condition to
+                // its SQL in the order it adds its parameters. The trailing % makes each term a
+                // prefix match.
+                parameters.Add(list[i]);
+                condition = condition + "? || '%'";
                 if (i != n - 1)
                 {
                     condition += " \n or \n ";

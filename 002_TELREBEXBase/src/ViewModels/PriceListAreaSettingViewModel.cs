@@ -146,7 +146,7 @@ namespace TELREBEX.Base.ViewModels
                        t.description,
                        t.price_id,
                        t2.code,
-                       (case t2.id when null then 0 else 1 end) as is_valid,
+                       (case when t2.id is null then 0 else 1 end) as is_valid,
                                    (case
                                      when t.discount is null or t.discount = 0 then
                                       null
@@ -175,11 +175,12 @@ namespace TELREBEX.Base.ViewModels
                 DataTable dt = new DataTable();
                 // Clone copies only the schema. The filtered rows are copied by value, so edits
                 // made while a filter is active do not reach SaveData.
-                dt = Data.Clone();
-                // The name is matched with the text exactly as typed, while the code is matched
-                // with the text upper-cased and trimmed. For example, "us " can match a code
-                // containing "US" but not a name containing "us".
-                var res = Data.AsEnumerable().Where(a => a["NAME"].ToString().Contains(str) || a["CODE"].ToString().Contains(str.ToUpper().Trim()));
+                dt = SaveData.Clone();
+                // The full list is filtered each time, so a shorter text finds again the rows a
+                // longer one dropped. The name is matched with the text exactly as typed, while
+                // the code is matched with the text upper-cased and trimmed. For example, "us "
+                // can match a code containing "US" but not a name containing "us".
+                var res = SaveData.AsEnumerable().Where(a => a["NAME"].ToString().Contains(str) || a["CODE"].ToString().Contains(str.ToUpper().Trim()));
                 foreach (DataRow item in res)
                 {
                     dt.Rows.Add(item.ItemArray);                           
@@ -372,7 +373,7 @@ namespace TELREBEX.Base.ViewModels
                         dict = (Dictionary<string, object>)DataRequest.QueryDictionary(cityQuery, new object[] { name }, true);
                         // Rows whose destination is not found are listed in one message and left
                         // out. All other rows are copied into Data.
-                        if (dict["NAME"] == null)
+                        if (dict["ID"] == null)
                         {
                             mistake += string.Format(dataTable.Rows[i]["NAME"].ToString() + ":" + Language.Get("Lang.Alert.NotExist", "Lang.Des") + "\r\n");
                         }

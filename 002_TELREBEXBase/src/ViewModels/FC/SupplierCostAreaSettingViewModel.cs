@@ -199,7 +199,7 @@ namespace TELREBEX.Base.ViewModels.FC
                        t.description,
                        t.price_id,
                        t2.code,
-                       (case t2.id when null then 0 else 1 end) as is_valid,
+                       (case when t2.id is null then 0 else 1 end) as is_valid,
                                    (case
                                      when t.discount is null or t.discount = 0 then
                                       null
@@ -223,11 +223,12 @@ namespace TELREBEX.Base.ViewModels.FC
             if (!String.IsNullOrEmpty(str))
             {
                 DataTable data = new DataTable();
-                data = this.Data.Clone();
-                // NAME is matched with the text as typed, while CODE is matched upper-cased and
-                // trimmed. For example, " us" finds CODE "US" but only finds names that contain "
-                // us" literally.
-                foreach (var a in Data.AsEnumerable().Where(a => a["NAME"].ToString().Contains(str) || a["CODE"].ToString().Contains(str.ToUpper().Trim())))
+                data = this.SaveData.Clone();
+                // The full list is filtered each time, so a shorter text finds again the rows a
+                // longer one dropped. NAME is matched with the text as typed, while CODE is
+                // matched upper-cased and trimmed. For example, " us" finds CODE "US" but only
+                // finds names that contain " us" literally.
+                foreach (var a in SaveData.AsEnumerable().Where(a => a["NAME"].ToString().Contains(str) || a["CODE"].ToString().Contains(str.ToUpper().Trim())))
                 {
                     data.Rows.Add(a.ItemArray);
                 }
@@ -429,7 +430,7 @@ namespace TELREBEX.Base.ViewModels.FC
                         var country = (Dictionary<string, object>)DataRequest.QueryDictionary(sql, new object[] { name }, true);
                         // Rows whose destination is not an active country are skipped and listed.
                         // The others are still added, so a partly valid sheet imports partly.
-                        if (country["NAME"] is null)
+                        if (country["ID"] is null)
                         {
                             tips += string.Format(excelTable.Rows[i]["NAME"].ToString() + ":" + Language.Get("Lang.Alert.NotExist", "Lang.Des") + "\r\n");
                             continue;

@@ -207,11 +207,11 @@ namespace TELREBEX.Base.ViewModels.FC
                     {
                         OrederNumbers = OrederNumbers + dr["WAYBILL_NUM"].ToString() + "\r\n";
                         TotalNumber += 1;
-                        if (!string.IsNullOrEmpty(errorMes))
-                        {
-                            MessageBox.Show(errorMes);
-                        }
                     }
+                }
+                if (!string.IsNullOrEmpty(errorMes))
+                {
+                    MessageBox.Show(errorMes);
                 }
             }
             catch (Exception e)

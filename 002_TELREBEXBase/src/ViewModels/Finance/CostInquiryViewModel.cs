@@ -694,52 +694,52 @@ namespace TELREBEX.Base.ViewModels.Finance
                 {
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
-                        sqlFormat += string.Format("and ({0} or  {1}  or  {2} or {3} or {4} or {5}) ", SqlUtils.getOracleSQLLike(str, "o.waybill_num"),
-                               SqlUtils.getOracleSQLLike(str, "o.tracking_Num"), SqlUtils.getOracleSQLLike(str, "o.refer_num"),
-                                SqlUtils.getOracleSQLLike(str, "o.telrebex_num"), SqlUtils.getOracleSQLLike(str, "OTT.LADING_NUM"),
-                                SqlUtils.getOracleSQLLike(str, "OTT.CONTAINER_NUM"));
+                        sqlFormat += string.Format("and ({0} or  {1}  or  {2} or {3} or {4} or {5}) ", SqlUtils.getOracleSQLLike(str, "o.waybill_num", parameters),
+                               SqlUtils.getOracleSQLLike(str, "o.tracking_Num", parameters), SqlUtils.getOracleSQLLike(str, "o.refer_num", parameters),
+                                SqlUtils.getOracleSQLLike(str, "o.telrebex_num", parameters), SqlUtils.getOracleSQLLike(str, "OTT.LADING_NUM", parameters),
+                                SqlUtils.getOracleSQLLike(str, "OTT.CONTAINER_NUM", parameters));
                     }
                 }
                 else if (NumberType == 0)    //支持运单号条件查询
                 {
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
-                        sqlFormat += string.Format("and ({0})", SqlUtils.getOracleSQLLike(str, "o.waybill_num"));
+                        sqlFormat += string.Format("and ({0})", SqlUtils.getOracleSQLLike(str, "o.waybill_num", parameters));
                     }
                 }
                 else if (NumberType == 1) //支持转单号条件查询
                 {
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
-                        sqlFormat += string.Format("and ({0}) ", SqlUtils.getOracleSQLLike(str, "o.tracking_Num"));
+                        sqlFormat += string.Format("and ({0}) ", SqlUtils.getOracleSQLLike(str, "o.tracking_Num", parameters));
                     }
                 }
                 else if (NumberType == 3)     //支持参考号
                 {
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
-                        sqlFormat += string.Format("and ({0})", SqlUtils.getOracleSQLLike(str, "o.refer_num"));
+                        sqlFormat += string.Format("and ({0})", SqlUtils.getOracleSQLLike(str, "o.refer_num", parameters));
                     }
                 }
                 else if (NumberType == 4) //支持FBA单号
                 {
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
-                        sqlFormat += string.Format("and ({0})", SqlUtils.getOracleSQLLike(str, "o.telrebex_num"));
+                        sqlFormat += string.Format("and ({0})", SqlUtils.getOracleSQLLike(str, "o.telrebex_num", parameters));
                     }
                 }
                 else if (NumberType == 5) //支持提单号
                 {
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
-                        sqlFormat += string.Format("and ({0})", SqlUtils.getOracleSQLLike(str, "ott.LADING_NUM"));
+                        sqlFormat += string.Format("and ({0})", SqlUtils.getOracleSQLLike(str, "ott.LADING_NUM", parameters));
                     }
                 }
                 else if (NumberType == 6)  //支持集装箱号
                 {
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
-                        sqlFormat += string.Format("and ({0})", SqlUtils.getOracleSQLLike(str, "ott.CONTAINER_NUM"));
+                        sqlFormat += string.Format("and ({0})", SqlUtils.getOracleSQLLike(str, "ott.CONTAINER_NUM", parameters));
                     }
                 }
                 #endregion

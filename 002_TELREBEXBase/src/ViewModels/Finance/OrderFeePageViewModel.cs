@@ -1555,49 +1555,49 @@ namespace TELREBEX.Base.ViewModels.Finance
                 {
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
-                        whereStr += $"and ({TELREBEX.Base.Include.SqlUtils.getOracleSQLLike(waybillNumStr, "ot.waybill_num")} or  {TELREBEX.Base.Include.SqlUtils.getOracleSQLLike(waybillNumStr, "ot.tracking_Num")} or  {TELREBEX.Base.Include.SqlUtils.getOracleSQLLike(waybillNumStr, "ot.refer_num")} or {TELREBEX.Base.Include.SqlUtils.getOracleSQLLike(waybillNumStr, "ot.telrebex_num")} or {TELREBEX.Base.Include.SqlUtils.getOracleSQLLike(waybillNumStr, "OT.LADING_NUM")} or {TELREBEX.Base.Include.SqlUtils.getOracleSQLLike(waybillNumStr, "OT.CONTAINER_NUM")}) ";
+                        whereStr += $"and ({TELREBEX.Base.Include.SqlUtils.getOracleSQLLike(waybillNumStr, "ot.waybill_num", parameters)} or  {TELREBEX.Base.Include.SqlUtils.getOracleSQLLike(waybillNumStr, "ot.tracking_Num", parameters)} or  {TELREBEX.Base.Include.SqlUtils.getOracleSQLLike(waybillNumStr, "ot.refer_num", parameters)} or {TELREBEX.Base.Include.SqlUtils.getOracleSQLLike(waybillNumStr, "ot.telrebex_num", parameters)} or {TELREBEX.Base.Include.SqlUtils.getOracleSQLLike(waybillNumStr, "OT.LADING_NUM", parameters)} or {TELREBEX.Base.Include.SqlUtils.getOracleSQLLike(waybillNumStr, "OT.CONTAINER_NUM", parameters)}) ";
                     }
                 }
                 else if (NumberType == 0)
                 {
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
-                        whereStr += $"and ({TELREBEX.Base.Include.SqlUtils.getOracleSQLLike(waybillNumStr, "ot.waybill_num")})";
+                        whereStr += $"and ({TELREBEX.Base.Include.SqlUtils.getOracleSQLLike(waybillNumStr, "ot.waybill_num", parameters)})";
                     }
                 }
                 else if (NumberType == 1)
                 {
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
-                        whereStr += $"and ({TELREBEX.Base.Include.SqlUtils.getOracleSQLLike(waybillNumStr, "ot.tracking_Num")}) ";
+                        whereStr += $"and ({TELREBEX.Base.Include.SqlUtils.getOracleSQLLike(waybillNumStr, "ot.tracking_Num", parameters)}) ";
                     }
                 }
                 else if (NumberType == 3)
                 {
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
-                        whereStr += $"and ({TELREBEX.Base.Include.SqlUtils.getOracleSQLLike(waybillNumStr, "ot.refer_num")})";
+                        whereStr += $"and ({TELREBEX.Base.Include.SqlUtils.getOracleSQLLike(waybillNumStr, "ot.refer_num", parameters)})";
                     }
                 }
                 else if (NumberType == 4)
                 {
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
-                        whereStr += $"and ({TELREBEX.Base.Include.SqlUtils.getOracleSQLLike(waybillNumStr, "ot.telrebex_num")})";
+                        whereStr += $"and ({TELREBEX.Base.Include.SqlUtils.getOracleSQLLike(waybillNumStr, "ot.telrebex_num", parameters)})";
                     }
                 }
                 else if (NumberType == 5)
                 {
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
-                        whereStr += $"and ({TELREBEX.Base.Include.SqlUtils.getOracleSQLLike(waybillNumStr, "OT.LADING_NUM")})";
+                        whereStr += $"and ({TELREBEX.Base.Include.SqlUtils.getOracleSQLLike(waybillNumStr, "OT.LADING_NUM", parameters)})";
                     }
                 }
                 else if (NumberType == 6)
                 {
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
-                        whereStr += $"and ({TELREBEX.Base.Include.SqlUtils.getOracleSQLLike(waybillNumStr, "OT.CONTAINER_NUM")})";
+                        whereStr += $"and ({TELREBEX.Base.Include.SqlUtils.getOracleSQLLike(waybillNumStr, "OT.CONTAINER_NUM", parameters)})";
                     }
                 }
 
@@ -2122,6 +2122,10 @@ namespace TELREBEX.Base.ViewModels.Finance
                 {
                     var result = (Result<Object>)e.Result;
                     IsLoading = false;
+                    if (result == null)
+                    {
+                        return;
+                    }
                     if (result.Status == "success")
                     {
                         System.Windows.Forms.SaveFileDialog sfd = new System.Windows.Forms.SaveFileDialog();

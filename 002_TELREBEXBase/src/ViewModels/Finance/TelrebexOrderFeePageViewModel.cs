@@ -1366,12 +1366,12 @@ namespace TELREBEX.Base.ViewModels.Finance
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
                         wherestr += string.Format("and ({0} or  {1}  or  {2} or {3} or {4} or {5}) ",
-                            SqlUtils.getOracleSQLLike(numberList, "ot.waybill_num"),
-                            SqlUtils.getOracleSQLLike(numberList, "ot.tracking_Num"),
-                            SqlUtils.getOracleSQLLike(numberList, "ot.refer_num"),
-                            SqlUtils.getOracleSQLLike(numberList, "ot.telrebex_num"),
-                            SqlUtils.getOracleSQLLike(numberList, "OT.LADING_NUM"),
-                            SqlUtils.getOracleSQLLike(numberList, "OT.CONTAINER_NUM"));
+                            SqlUtils.getOracleSQLLike(numberList, "ot.waybill_num", parameters),
+                            SqlUtils.getOracleSQLLike(numberList, "ot.tracking_Num", parameters),
+                            SqlUtils.getOracleSQLLike(numberList, "ot.refer_num", parameters),
+                            SqlUtils.getOracleSQLLike(numberList, "ot.telrebex_num", parameters),
+                            SqlUtils.getOracleSQLLike(numberList, "OT.LADING_NUM", parameters),
+                            SqlUtils.getOracleSQLLike(numberList, "OT.CONTAINER_NUM", parameters));
                     }
                 }
                 else if (NumberType == 0)
@@ -1379,7 +1379,7 @@ namespace TELREBEX.Base.ViewModels.Finance
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
                         wherestr += string.Format("and ({0})",
-                            SqlUtils.getOracleSQLLike(numberList, "ot.waybill_num"));
+                            SqlUtils.getOracleSQLLike(numberList, "ot.waybill_num", parameters));
                     }
                 }
                 else if (NumberType == 1)
@@ -1387,7 +1387,7 @@ namespace TELREBEX.Base.ViewModels.Finance
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
                         wherestr += string.Format("and ({0}) ",
-                            SqlUtils.getOracleSQLLike(numberList, "ot.tracking_Num"));
+                            SqlUtils.getOracleSQLLike(numberList, "ot.tracking_Num", parameters));
                     }
                 }
                 else if (NumberType == 3)
@@ -1395,7 +1395,7 @@ namespace TELREBEX.Base.ViewModels.Finance
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
                         wherestr += string.Format("and ({0})",
-                            SqlUtils.getOracleSQLLike(numberList, "ot.refer_num"));
+                            SqlUtils.getOracleSQLLike(numberList, "ot.refer_num", parameters));
                     }
                 }
 
@@ -1404,7 +1404,7 @@ namespace TELREBEX.Base.ViewModels.Finance
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
                         wherestr += string.Format("and ({0})",
-                            SqlUtils.getOracleSQLLike(numberList, "ot.telrebex_num"));
+                            SqlUtils.getOracleSQLLike(numberList, "ot.telrebex_num", parameters));
                     }
                 }
 
@@ -1413,7 +1413,7 @@ namespace TELREBEX.Base.ViewModels.Finance
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
                         wherestr += string.Format("and ({0})",
-                            SqlUtils.getOracleSQLLike(numberList, "OT.LADING_NUM"));
+                            SqlUtils.getOracleSQLLike(numberList, "OT.LADING_NUM", parameters));
                     }
                 }
 
@@ -1422,7 +1422,7 @@ namespace TELREBEX.Base.ViewModels.Finance
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
                         wherestr += string.Format("and ({0})",
-                            SqlUtils.getOracleSQLLike(numberList, "OT.CONTAINER_NUM"));
+                            SqlUtils.getOracleSQLLike(numberList, "OT.CONTAINER_NUM", parameters));
                     }
                 }
 

@@ -1270,49 +1270,49 @@ namespace TELREBEX.Base.ViewModels.service
                 {
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
-                        sql += string.Format(@"and ({0} or  {1}  or  {2} or {3} or {4} or {5}) ", Include.SqlUtils.getOracleSQLLike(numbers, "o.waybill_num"), Include.SqlUtils.getOracleSQLLike(numbers, "o.tracking_Num"), Include.SqlUtils.getOracleSQLLike(numbers, "o.refer_num"), Include.SqlUtils.getOracleSQLLike(numbers, "o.telrebex_num"), Include.SqlUtils.getOracleSQLLike(numbers, "OT.LADING_NUM"), Include.SqlUtils.getOracleSQLLike(numbers, "OT.CONTAINER_NUM"));
+                        sql += string.Format(@"and ({0} or  {1}  or  {2} or {3} or {4} or {5}) ", Include.SqlUtils.getOracleSQLLike(numbers, "o.waybill_num", parameters), Include.SqlUtils.getOracleSQLLike(numbers, "o.tracking_Num", parameters), Include.SqlUtils.getOracleSQLLike(numbers, "o.refer_num", parameters), Include.SqlUtils.getOracleSQLLike(numbers, "o.telrebex_num", parameters), Include.SqlUtils.getOracleSQLLike(numbers, "OT.LADING_NUM", parameters), Include.SqlUtils.getOracleSQLLike(numbers, "OT.CONTAINER_NUM", parameters));
                     }
                 }
                 else if (NumberType == 0)
                 {
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
-                        sql += string.Format(@"and ({0})", Include.SqlUtils.getOracleSQLLike(numbers, "o.waybill_num"));
+                        sql += string.Format(@"and ({0})", Include.SqlUtils.getOracleSQLLike(numbers, "o.waybill_num", parameters));
                     }
                 }
                 else if (NumberType == 1)
                 {
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
-                        sql += string.Format(@"and ({0}) ", Include.SqlUtils.getOracleSQLLike(numbers, "o.tracking_Num"));
+                        sql += string.Format(@"and ({0}) ", Include.SqlUtils.getOracleSQLLike(numbers, "o.tracking_Num", parameters));
                     }
                 }
                 else if (NumberType == 3)
                 {
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
-                        sql += string.Format(@"and ({0})", Include.SqlUtils.getOracleSQLLike(numbers, "o.refer_num"));
+                        sql += string.Format(@"and ({0})", Include.SqlUtils.getOracleSQLLike(numbers, "o.refer_num", parameters));
                     }
                 }
                 else if (NumberType == 4)
                 {
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
-                        sql += string.Format(@"and ({0})", Include.SqlUtils.getOracleSQLLike(numbers, "o.telrebex_num"));
+                        sql += string.Format(@"and ({0})", Include.SqlUtils.getOracleSQLLike(numbers, "o.telrebex_num", parameters));
                     }
                 }
                 else if (NumberType == 5)
                 {
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
-                        sql += string.Format(@"and ({0})", Include.SqlUtils.getOracleSQLLike(numbers, "OT.LADING_NUM"));
+                        sql += string.Format(@"and ({0})", Include.SqlUtils.getOracleSQLLike(numbers, "OT.LADING_NUM", parameters));
                     }
                 }
                 else if (NumberType == 6)
                 {
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
-                        sql += string.Format(@"and ({0})", Include.SqlUtils.getOracleSQLLike(numbers, "OT.CONTAINER_NUM"));
+                        sql += string.Format(@"and ({0})", Include.SqlUtils.getOracleSQLLike(numbers, "OT.CONTAINER_NUM", parameters));
                     }
                 }
                 if (!string.IsNullOrEmpty(ClientName))

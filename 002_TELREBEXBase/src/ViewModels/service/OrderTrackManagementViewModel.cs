@@ -1077,12 +1077,12 @@ namespace TELREBEX.Base.ViewModels.service
                         query +=
                             String.Format(
                                 "and ({0} or  {1}  or  {2} or {3} or {4} or {5}) "
-                                , SqlUtils.getOracleSQLLike(numberList, "o.waybill_num")
-                                , SqlUtils.getOracleSQLLike(numberList, "o.tracking_Num")
-                                , SqlUtils.getOracleSQLLike(numberList, "o.refer_num")
-                                , SqlUtils.getOracleSQLLike(numberList, "o.telrebex_num")
-                                , SqlUtils.getOracleSQLLike(numberList, "OT.LADING_NUM")
-                                , SqlUtils.getOracleSQLLike(numberList, "OT.CONTAINER_NUM")
+                                , SqlUtils.getOracleSQLLike(numberList, "o.waybill_num", parameters)
+                                , SqlUtils.getOracleSQLLike(numberList, "o.tracking_Num", parameters)
+                                , SqlUtils.getOracleSQLLike(numberList, "o.refer_num", parameters)
+                                , SqlUtils.getOracleSQLLike(numberList, "o.telrebex_num", parameters)
+                                , SqlUtils.getOracleSQLLike(numberList, "OT.LADING_NUM", parameters)
+                                , SqlUtils.getOracleSQLLike(numberList, "OT.CONTAINER_NUM", parameters)
                                 );
 
                     }
@@ -1093,7 +1093,7 @@ namespace TELREBEX.Base.ViewModels.service
                 {
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
-                        query += String.Format("and ({0})", SqlUtils.getOracleSQLLike(numberList, "o.waybill_num"));
+                        query += String.Format("and ({0})", SqlUtils.getOracleSQLLike(numberList, "o.waybill_num", parameters));
 
                     }
                 }
@@ -1101,7 +1101,7 @@ namespace TELREBEX.Base.ViewModels.service
                 {
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
-                        query += String.Format("and ({0}) ", SqlUtils.getOracleSQLLike(numberList, "o.tracking_Num"));
+                        query += String.Format("and ({0}) ", SqlUtils.getOracleSQLLike(numberList, "o.tracking_Num", parameters));
 
                     }
                 }
@@ -1109,7 +1109,7 @@ namespace TELREBEX.Base.ViewModels.service
                 {
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
-                        query += String.Format("and ({0})", SqlUtils.getOracleSQLLike(numberList, "o.refer_num"));
+                        query += String.Format("and ({0})", SqlUtils.getOracleSQLLike(numberList, "o.refer_num", parameters));
 
                     }
                 }
@@ -1117,21 +1117,21 @@ namespace TELREBEX.Base.ViewModels.service
                 {
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
-                        query += String.Format("and ({0})", SqlUtils.getOracleSQLLike(numberList, "o.telrebex_num"));
+                        query += String.Format("and ({0})", SqlUtils.getOracleSQLLike(numberList, "o.telrebex_num", parameters));
                     }
                 }
                 else if (NumberType == 5)
                 {
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
-                        query += String.Format("and ({0})", SqlUtils.getOracleSQLLike(numberList, "OT.LADING_NUM"));
+                        query += String.Format("and ({0})", SqlUtils.getOracleSQLLike(numberList, "OT.LADING_NUM", parameters));
                     }
                 }
                 else if (NumberType == 6)
                 {
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
-                        query += String.Format("and ({0})", SqlUtils.getOracleSQLLike(numberList, "OT.CONTAINER_NUM"));
+                        query += String.Format("and ({0})", SqlUtils.getOracleSQLLike(numberList, "OT.CONTAINER_NUM", parameters));
                     }
                 }
                 if (!string.IsNullOrEmpty(DateType))

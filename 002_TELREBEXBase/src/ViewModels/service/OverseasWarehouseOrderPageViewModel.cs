@@ -994,49 +994,49 @@ namespace TELREBEX.Base.ViewModels.service
                 {
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
-                        Builder += string.Format("and ({0} or  {1}  or  {2} or {3} or {4} or {5}) ", SqlUtils.getOracleSQLLike(NumberList, "o.waybill_num"), SqlUtils.getOracleSQLLike(NumberList, "o.tracking_Num"), SqlUtils.getOracleSQLLike(NumberList, "o.refer_num"), SqlUtils.getOracleSQLLike(NumberList, "o.telrebex_num"), SqlUtils.getOracleSQLLike(NumberList, "OT.LADING_NUM"), SqlUtils.getOracleSQLLike(NumberList, "OT.CONTAINER_NUM"));
+                        Builder += string.Format("and ({0} or  {1}  or  {2} or {3} or {4} or {5}) ", SqlUtils.getOracleSQLLike(NumberList, "o.waybill_num", parameters), SqlUtils.getOracleSQLLike(NumberList, "o.tracking_Num", parameters), SqlUtils.getOracleSQLLike(NumberList, "o.refer_num", parameters), SqlUtils.getOracleSQLLike(NumberList, "o.telrebex_num", parameters), SqlUtils.getOracleSQLLike(NumberList, "OT.LADING_NUM", parameters), SqlUtils.getOracleSQLLike(NumberList, "OT.CONTAINER_NUM", parameters));
                     }
                 }
                 else if (NumberType == 0)
                 {
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
-                        Builder += string.Format("and ({0})", SqlUtils.getOracleSQLLike(NumberList, "o.waybill_num"));
+                        Builder += string.Format("and ({0})", SqlUtils.getOracleSQLLike(NumberList, "o.waybill_num", parameters));
                     }
                 }
                 else if (NumberType == 1)
                 {
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
-                        Builder += string.Format("and ({0}) ", SqlUtils.getOracleSQLLike(NumberList, "o.tracking_Num"));
+                        Builder += string.Format("and ({0}) ", SqlUtils.getOracleSQLLike(NumberList, "o.tracking_Num", parameters));
                     }
                 }
                 else if (NumberType == 3)
                 {
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
-                        Builder += string.Format("and ({0})", SqlUtils.getOracleSQLLike(NumberList, "o.refer_num"));
+                        Builder += string.Format("and ({0})", SqlUtils.getOracleSQLLike(NumberList, "o.refer_num", parameters));
                     }
                 }
                 else if (NumberType == 4)
                 {
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
-                        Builder += string.Format("and ({0})", SqlUtils.getOracleSQLLike(NumberList, "o.telrebex_num"));
+                        Builder += string.Format("and ({0})", SqlUtils.getOracleSQLLike(NumberList, "o.telrebex_num", parameters));
                     }
                 }
                 else if (NumberType == 5)
                 {
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
-                        Builder += string.Format("and ({0})", SqlUtils.getOracleSQLLike(NumberList, "OT.LADING_NUM"));
+                        Builder += string.Format("and ({0})", SqlUtils.getOracleSQLLike(NumberList, "OT.LADING_NUM", parameters));
                     }
                 }
                 else if (NumberType == 6)
                 {
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
-                        Builder += string.Format("and ({0})", SqlUtils.getOracleSQLLike(NumberList, "OT.CONTAINER_NUM"));
+                        Builder += string.Format("and ({0})", SqlUtils.getOracleSQLLike(NumberList, "OT.CONTAINER_NUM", parameters));
                     }
                 }
                 if (ClientId != null && ClientId > 0)

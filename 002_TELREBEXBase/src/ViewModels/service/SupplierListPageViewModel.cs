@@ -29,11 +29,10 @@ namespace TELREBEX.Base.ViewModels.service
     {
         public SupplierListPageViewModel()
         {
-            IsHiddenAddCommand = VisibilityModel.VISIBLE;
-            IsHiddenUpdateCommand = VisibilityModel.VISIBLE;
-            IsHiddenDeleteCommand = VisibilityModel.VISIBLE;
-            // Every button starts visible, and the permission checks can only set it to visible
-            // again.
+            IsHiddenAddCommand = VisibilityModel.COLLAPSED;
+            IsHiddenUpdateCommand = VisibilityModel.COLLAPSED;
+            IsHiddenDeleteCommand = VisibilityModel.COLLAPSED;
+            // Every button starts hidden, and each permission check shows its own button.
             if (UserPermition.HasPermition(Language.Get("Lang.RolePermissionsSetting.AddSupplierList")))
             {
                 IsHiddenAddCommand = VisibilityModel.VISIBLE;

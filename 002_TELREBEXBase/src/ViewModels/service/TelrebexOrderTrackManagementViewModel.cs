@@ -580,49 +580,49 @@ namespace TELREBEX.Base.ViewModels.service
                 {
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
-                        QueryWhere += string.Format("and ({0} or  {1}  or  {2} or {3} or {4} or {5}) ", SqlUtils.getOracleSQLLike(conditions, "o.waybill_num"), SqlUtils.getOracleSQLLike(conditions, "o.tracking_Num"), SqlUtils.getOracleSQLLike(conditions, "o.refer_num"), SqlUtils.getOracleSQLLike(conditions, "o.telrebex_num"), SqlUtils.getOracleSQLLike(conditions, "OT.LADING_NUM"), SqlUtils.getOracleSQLLike(conditions, "OT.CONTAINER_NUM"));
+                        QueryWhere += string.Format("and ({0} or  {1}  or  {2} or {3} or {4} or {5}) ", SqlUtils.getOracleSQLLike(conditions, "o.waybill_num", parameters), SqlUtils.getOracleSQLLike(conditions, "o.tracking_Num", parameters), SqlUtils.getOracleSQLLike(conditions, "o.refer_num", parameters), SqlUtils.getOracleSQLLike(conditions, "o.telrebex_num", parameters), SqlUtils.getOracleSQLLike(conditions, "OT.LADING_NUM", parameters), SqlUtils.getOracleSQLLike(conditions, "OT.CONTAINER_NUM", parameters));
                     }
                 }
                 else if (NumberType == 0)
                 {
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
-                        QueryWhere += string.Format("and ({0})", SqlUtils.getOracleSQLLike(conditions, "o.waybill_num"));
+                        QueryWhere += string.Format("and ({0})", SqlUtils.getOracleSQLLike(conditions, "o.waybill_num", parameters));
                     }
                 }
                 else if (NumberType == 1)
                 {
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
-                        QueryWhere += string.Format("and ({0}) ", SqlUtils.getOracleSQLLike(conditions, "o.tracking_Num"));
+                        QueryWhere += string.Format("and ({0}) ", SqlUtils.getOracleSQLLike(conditions, "o.tracking_Num", parameters));
                     }
                 }
                 else if (NumberType == 3)
                 {
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
-                        QueryWhere += string.Format("and ({0})", SqlUtils.getOracleSQLLike(conditions, "o.refer_num"));
+                        QueryWhere += string.Format("and ({0})", SqlUtils.getOracleSQLLike(conditions, "o.refer_num", parameters));
                     }
                 }
                 else if (NumberType == 4)
                 {
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
-                        QueryWhere += string.Format("and ({0})", SqlUtils.getOracleSQLLike(conditions, "o.telrebex_num"));
+                        QueryWhere += string.Format("and ({0})", SqlUtils.getOracleSQLLike(conditions, "o.telrebex_num", parameters));
                     }
                 }
                 else if (NumberType == 5)
                 {
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
-                        QueryWhere += string.Format("and ({0})", SqlUtils.getOracleSQLLike(conditions, "OT.LADING_NUM"));
+                        QueryWhere += string.Format("and ({0})", SqlUtils.getOracleSQLLike(conditions, "OT.LADING_NUM", parameters));
                     }
                 }
                 else if (NumberType == 6)
                 {
                     if (!string.IsNullOrWhiteSpace(Number))
                     {
-                        QueryWhere += string.Format("and ({0})", SqlUtils.getOracleSQLLike(conditions, "OT.CONTAINER_NUM"));
+                        QueryWhere += string.Format("and ({0})", SqlUtils.getOracleSQLLike(conditions, "OT.CONTAINER_NUM", parameters));
                     }
                 }
                 

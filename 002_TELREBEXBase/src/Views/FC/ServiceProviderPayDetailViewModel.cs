@@ -351,14 +351,14 @@ to_char(t.transfer_date,'yyyy-mm-dd')transfer_date
                 if (!string.IsNullOrEmpty(sql))
                 {
                     // DoWork runs on a thread-pool thread; RunWorkerCompleted runs back on the
-                    // thread that started the worker.
+                    // thread that started the worker, so the bound table is cleared here first.
+                    DataList?.Clear();
                     BackgroundWorker backgroundWorker = new BackgroundWorker();
                     backgroundWorker.DoWork +=
                          new DoWorkEventHandler((sender, e) =>
                          {
                              try
                              {
-                                 DataList?.Clear();
                                  IsLoading = true;
                                  var table = Include.DataAccess.DataRequest.Query(sql, DataColumnUtils.IsSelectedDefaultFalse, true);
                                  // If the query throws, e.Result stays null and DataList is later
