@@ -207,10 +207,11 @@ namespace TELREBEX.Base.ViewModels
             if (rows.Count > 0)
             {
                 var parms = new List<object>();
+                var newParms = new List<object>();
                 foreach (DataRow row in rows)
                 {
-                    // priceId is overwritten on every pass, so the last selected row alone decides
-                    // whether the whole batch goes to /area/update or /area/addBatch.
+                    // Each row's own PRICE_ID decides whether it goes to /area/update or
+                    // /area/addBatch.
                     priceId = Common.Utils.Converter.Convert<int?>(row["PRICE_ID"]);
                     var parm = new
                     {
@@ -242,7 +243,7 @@ namespace TELREBEX.Base.ViewModels
                         alert += Language.Get("Lang.Alert.Required", "Lang.Partition") + "\r\n";
                     }
 
-                    parms.Add(parm);
+                    (priceId > 0 ? parms : newParms).Add(parm);
                 }
                 // Any validation message stops the save for every row, so nothing is posted.
                 if (!string.IsNullOrEmpty(alert))
@@ -251,7 +252,7 @@ namespace TELREBEX.Base.ViewModels
                     return;
                 }
                 //编辑
-                if (priceId > 0)
+                if (parms.Count > 0)
                 {                   
                     try
                     {
@@ -275,11 +276,11 @@ namespace TELREBEX.Base.ViewModels
                     }
                 }
                 //添加
-                else
+                if (newParms.Count > 0)
                 {
                     try
                     {
-                        string json = JsonConvert.SerializeObject(parms);
+                        string json = JsonConvert.SerializeObject(newParms);
                         var res = DataRequest.Post<int?>("/area/addBatch", json,300000);
                         if (res.Status == "success")
                         {
@@ -324,14 +325,13 @@ namespace TELREBEX.Base.ViewModels
         }
         public void Import()
         {
-            // The grid is emptied before the file dialog opens, so cancelling the dialog still
-            // leaves it empty.
-            Data.Rows.Clear();
             string mistake = string.Empty;
             Microsoft.Win32.OpenFileDialog openFileDialog = new Microsoft.Win32.OpenFileDialog();
             openFileDialog.Filter = "Excel文件|*.xls;*.xlsx";
             if (openFileDialog.ShowDialog() == true)
             {
+                // The grid is emptied only once a file is chosen, so cancelling the dialog keeps it.
+                Data.Rows.Clear();
                 // The keys are the localized header texts expected in the sheet, and the values
                 // are the grid column names, so a sheet saved under another language will not map.
                 Dictionary<string, string> titleColumns = new Dictionary<string, string>();
@@ -347,9 +347,9 @@ namespace TELREBEX.Base.ViewModels
                 titleColumns.Add("IsSelected", "IsSelected");
                 titleColumns.Add("STATUS", "STATUS");
                 titleColumns.Add("", "PRICE_ID");
-                DataTable dataTable = ExcelHelper.ExcelToTable(openFileDialog.FileName, titleColumns, "");
                 try
                 {
+                    DataTable dataTable = ExcelHelper.ExcelToTable(openFileDialog.FileName, titleColumns, "");
                     Data = dataTable.Clone();
                     for (int i = 0; i < dataTable.Rows.Count; i++)
                     {

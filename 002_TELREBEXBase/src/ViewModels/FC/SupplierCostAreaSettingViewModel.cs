@@ -251,11 +251,11 @@ namespace TELREBEX.Base.ViewModels.FC
             if (selectList.Count > 0)
             {
                 List<Object> list = new List<object>();
+                List<Object> newList = new List<object>();
                 foreach (DataRow dr in selectList)
                 {
-                    // priceId is overwritten on every row, so the last selected row alone decides
-                    // whether the batch goes to update or addBatch. Each model still sends Id as
-                    // its priceId.
+                    // Each row's own PRICE_ID decides whether it goes to update or addBatch. Each
+                    // model still sends Id as its priceId.
                     priceId = Converter.Convert<int?>(dr["PRICE_ID"]);
                     var model = new
                     {
@@ -288,7 +288,7 @@ namespace TELREBEX.Base.ViewModels.FC
                     {
                         tips += TELREBEX.Base.Data.Language.Get("Lang.Alert.Required", "Lang.Partition") + "\r\n";
                     }
-                    list.Add(model);
+                    (priceId > 0 ? list : newList).Add(model);
                 }
                 if (!string.IsNullOrEmpty(tips))
                 {
@@ -297,9 +297,8 @@ namespace TELREBEX.Base.ViewModels.FC
                 }
 
                 // Rows loaded by Query carry a PRICE_ID, so they go to update. Rows from Add or
-                // Import have no PRICE_ID, so a batch of only those converts to 0 and goes to
-                // addBatch.
-                if (priceId > 0)
+                // Import have no PRICE_ID, so they go to addBatch.
+                if (list.Count > 0)
                 {
                     try
                     {
@@ -322,11 +321,11 @@ namespace TELREBEX.Base.ViewModels.FC
                         MessageBox.Show(err.Message);
                     }
                 }
-                else
+                if (newList.Count > 0)
                 {
                     try
                     {
-                        string jsonCode = JsonConvert.SerializeObject(list);
+                        string jsonCode = JsonConvert.SerializeObject(newList);
                         Common.Result<int?> areaAdd = DataRequest.Post<int?>("/area/addBatch", jsonCode, 300000);
                         if (areaAdd.Status == "success")
                         {
@@ -378,14 +377,13 @@ namespace TELREBEX.Base.ViewModels.FC
 
         public void Import()
         {
-            // The grid is emptied before the file dialog opens, so cancelling the dialog still
-            // leaves the table empty.
-            this.Data.Rows.Clear();
             string tips = string.Empty;
             OpenFileDialog dialog = new OpenFileDialog();
             dialog.Filter = "Excel文件|*.xls;*.xlsx";
             if (dialog.ShowDialog() == true)
             {
+                // The grid is emptied only once a file is chosen, so cancelling the dialog keeps it.
+                this.Data.Rows.Clear();
                 // Keys are the localized column headers expected in the sheet. A workbook written
                 // under another UI language will not map onto these columns.
                 var dict = new Dictionary<string, string>()
@@ -403,9 +401,9 @@ namespace TELREBEX.Base.ViewModels.FC
                     {"STATUS", "STATUS" },
                     {"", "PRICE_ID" },
                 };
-                var excelTable = ExcelHelper.ExcelToTable(dialog.FileName, dict, "");
                 try
                 {
+                    var excelTable = ExcelHelper.ExcelToTable(dialog.FileName, dict, "");
                     // The schema comes from the sheet rather than from the query, so imported rows
                     // are shaped by the header map.
                     this.Data = excelTable.Clone();

@@ -231,9 +231,9 @@ namespace TELREBEX.Base.ViewModels.Finance
                 // match the current language.
                 cells.Add(Language.Get("Lang.Number"), "Number");
                 cells.Add(Language.Get("Lang.Money"), "Amount");
-                DataTable data = ExcelHelper.ExcelToTable(dialog.FileName, cells, "");
                 try
                 {
+                    DataTable data = ExcelHelper.ExcelToTable(dialog.FileName, cells, "");
                     for (int i = 0; i < data.Rows.Count; i++)
                     {
                         DataRow dr = this.DataAmount.NewRow();

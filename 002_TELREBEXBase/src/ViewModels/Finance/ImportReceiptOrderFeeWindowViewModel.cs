@@ -277,10 +277,9 @@ namespace TELREBEX.Base.ViewModels.Finance
                 Keys.Add(Language.Get("Lang.OtherFee"), "OtherFee");
                 Keys.Add(Language.Get("Lang.Insurance"), "Insurance");
 
-                DataTable iDataTable = Common.Utils.ExcelHelper.ExcelToTable(openFileDialog.FileName, Keys, "");
-
                 try
                 {
+                    DataTable iDataTable = Common.Utils.ExcelHelper.ExcelToTable(openFileDialog.FileName, Keys, "");
                     InitDataTable();
                     for (int i = 0; i < iDataTable.Rows.Count; i++)
                     {

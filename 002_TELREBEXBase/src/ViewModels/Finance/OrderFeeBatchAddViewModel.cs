@@ -242,9 +242,9 @@ namespace TELREBEX.Base.ViewModels.Finance
                 Dictionary<string, string> mapping = new Dictionary<string, string>();
                 mapping.Add(Language.Get("Lang.Number"), "Number");
                 mapping.Add(Language.Get("Lang.Money"), "Amount");
-                DataTable dt = ExcelHelper.ExcelToTable(openFileDialog.FileName, mapping, "");
                 try
                 {
+                    DataTable dt = ExcelHelper.ExcelToTable(openFileDialog.FileName, mapping, "");
                     for (int i = 0; i < dt.Rows.Count; i++)
                     {
                         var row = DataAmount.NewRow();

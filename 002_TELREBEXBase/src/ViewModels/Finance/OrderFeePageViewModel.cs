@@ -1123,7 +1123,7 @@ namespace TELREBEX.Base.ViewModels.Finance
         {
             try
             {
-                var dataList = DataList.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString())).ToList();
+                var dataList = DataList?.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString())).ToList();
                 if (dataList == null || dataList.Count == 0)
                 {
                     MessageBox.Show(Language.Get("Lang.PleaseSelectedOne"));
@@ -1175,7 +1175,7 @@ namespace TELREBEX.Base.ViewModels.Finance
         {
             try
             {
-                var dataList = DataList.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString())).ToList();
+                var dataList = DataList?.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString())).ToList();
                 if (dataList == null || dataList.Count == 0)
                 {
                     MessageBox.Show(Language.Get("Lang.PleaseSelectedOne"));
@@ -1230,7 +1230,7 @@ namespace TELREBEX.Base.ViewModels.Finance
         {
             try
             {
-                var dataList = DataList.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString())).ToList();
+                var dataList = DataList?.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString())).ToList();
                 if (dataList == null || dataList.Count == 0)
                 {
                     MessageBox.Show(Language.Get("Lang.PleaseSelectedOne"));
@@ -1280,14 +1280,15 @@ namespace TELREBEX.Base.ViewModels.Finance
             {
 
 
-                var dataList = DataList.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString())).Select(i => i["ORDER_ID"].ToString()).ToList();
+                var checkedRows = DataList.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString())).ToList();
+                var dataList = checkedRows.Select(i => i["ORDER_ID"].ToString()).ToList();
                 if (dataList.Count == 0)
                 {
                     MessageBox.Show(Language.Get("Lang.PleaseCheckTheSata"));
                     return;
                 }
 
-                if (Converter.Convert<int?>(Row["IS_PAYMENT_COMPLETED"]) == 1)
+                if (checkedRows.Any(i => Converter.Convert<int?>(i["IS_PAYMENT_COMPLETED"]) == 1))
                 {
                     MessageBox.Show(Language.Get("Lang.BillPaid"));
                     return;
@@ -1306,8 +1307,8 @@ namespace TELREBEX.Base.ViewModels.Finance
                 }
 
                 (wind.DataContext as ChangePeriodWindowViewModel).OrderId = orderIds;
-                (wind.DataContext as ChangePeriodWindowViewModel).BillDate = Converter.Convert<DateTime?>(Row["BILL_DATE"]);
-                (wind.DataContext as ChangePeriodWindowViewModel).Memo = Converter.Convert<string>(Row["MEMO"]);
+                (wind.DataContext as ChangePeriodWindowViewModel).BillDate = Converter.Convert<DateTime?>(checkedRows[0]["BILL_DATE"]);
+                (wind.DataContext as ChangePeriodWindowViewModel).Memo = Converter.Convert<string>(checkedRows[0]["MEMO"]);
 
 
                 var query = $"select t.bill_date,\r\n" +
@@ -2078,7 +2079,7 @@ namespace TELREBEX.Base.ViewModels.Finance
         {
             try
             {
-                var dataList = DataList.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString())).ToList();
+                var dataList = DataList?.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString())).ToList();
                 if (dataList == null || dataList.Count == 0)
                 {
                     MessageBox.Show(Language.Get("Lang.PleaseSelectedOne"));
@@ -2241,7 +2242,7 @@ namespace TELREBEX.Base.ViewModels.Finance
         {
             try
             {
-                var dataList = DataList.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString())).ToList();
+                var dataList = DataList?.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString())).ToList();
                 if (dataList == null || dataList.Count == 0)
                 {
                     return;

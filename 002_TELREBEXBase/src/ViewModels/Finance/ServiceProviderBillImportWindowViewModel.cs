@@ -544,9 +544,7 @@ namespace TELREBEX.Base.ViewModels.Finance
                                             decimal? fee = Converter.Convert<decimal?>(dico["TOTAL_AMOUNT"] == null ? 0 : dico["TOTAL_AMOUNT"]);
                                             model.WEIGHT = weight;
                                             model.FEE = fee;
-                                            // Stored here as carrier weight minus order weight,
-                                            // while Add sends weight minus carrier weight, so the
-                                            // sign is reversed between the two.
+                                            // Carrier weight minus order weight, as Add sends it.
                                             model.DIFF_WEIGHT = servicePvderWeight - weight;
                                             model.COMPARISON_RESULT = 0;
                                         }
@@ -715,8 +713,8 @@ namespace TELREBEX.Base.ViewModels.Finance
                         amount = fee,
                         serviceProviderWeight = serviceProviderWeight,
                         serviceProviderAmount = serviceProviderCost,
-                        diffWeight = weight - serviceProviderWeight,
-                        diffAmount = fee - serviceProviderCost,
+                        diffWeight = serviceProviderWeight - weight,
+                        diffAmount = serviceProviderCost - fee,
                         memo = Converter.Convert<string>(row["SERVICEPROVIDER_MEMO"] == null ? null : row["SERVICEPROVIDER_MEMO"]),
                         description = Converter.Convert<string>(row["MEMO"] == null ? null : row["MEMO"])
                     });

@@ -993,6 +993,8 @@ namespace TELREBEX.Base.ViewModels.Finance
                 this.DataList = this.SaveData;
                 this.Visible = "Collapsed";
                 this.TotalCount = this.DataList.Rows.Count;
+                this.TotalFee = this.DataList.Compute("sum(total_amount)", "true").ToString();//总价格
+                this.TotalWeight = this.DataList.Compute("sum(WEIGHT)", "true").ToString();//重量
             }
             catch (Exception ex)
             {

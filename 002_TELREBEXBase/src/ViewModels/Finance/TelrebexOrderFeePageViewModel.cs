@@ -875,6 +875,8 @@ namespace TELREBEX.Base.ViewModels.Finance
                 DataList = SaveData;
                 Visible = "Collapsed";
                 TotalCount = DataList.Rows.Count;
+                TotalFee = Converter.Convert<decimal?>(DataList.Compute("sum(ORDER_AMOUNT)", "true").ToString());
+                TotalWeight = Converter.Convert<decimal?>(DataList.Compute("sum(ACTUAL_WEIGHT)", "true").ToString());
             }
             catch (Exception ex)
             {
@@ -1041,7 +1043,7 @@ namespace TELREBEX.Base.ViewModels.Finance
         {
             try
             {
-                List<DataRow> rowList = DataList.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString())).ToList();//取选中的行
+                List<DataRow> rowList = DataList?.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString())).ToList();//取选中的行
                 if (rowList == null || rowList.Count == 0)
                 {
                     System.Windows.MessageBox.Show(Language.Get("Lang.PleaseSelectedOne"));
@@ -1107,7 +1109,7 @@ namespace TELREBEX.Base.ViewModels.Finance
             try
             {
 
-                List<DataRow> rowList = DataList.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString())).ToList();//取选中的行
+                List<DataRow> rowList = DataList?.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString())).ToList();//取选中的行
                 if (rowList == null || rowList.Count == 0)
                 {
                     System.Windows.MessageBox.Show(Language.Get("Lang.PleaseSelectedOne"));
@@ -1975,7 +1977,7 @@ namespace TELREBEX.Base.ViewModels.Finance
         {
             try
             {
-                List<DataRow> rowList = DataList.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString())).ToList();//取选中的行
+                List<DataRow> rowList = DataList?.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString())).ToList();//取选中的行
                 if (rowList == null || rowList.Count == 0)
                 {
                     System.Windows.MessageBox.Show(Language.Get("Lang.PleaseSelectedOne"));

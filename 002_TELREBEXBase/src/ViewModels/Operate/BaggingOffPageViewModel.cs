@@ -1222,10 +1222,10 @@ namespace TELREBEX.Base.ViewModels.Operate
                 savemappings.Add(Language.Get("Lang.Width"), "Width");
                 savemappings.Add(Language.Get("Lang.Height"), "Height");
                 savemappings.Add(Language.Get("Lang.Memo"), "Memo");
-                DataTable execltable = ExcelHelper.ExcelToTable(openFileDialog.FileName, savemappings, "");
 
                 try
                 {
+                    DataTable execltable = ExcelHelper.ExcelToTable(openFileDialog.FileName, savemappings, "");
                     InitDataTable();
                     string str = "";
                     for (int i = 0; i < execltable.Rows.Count; i++)

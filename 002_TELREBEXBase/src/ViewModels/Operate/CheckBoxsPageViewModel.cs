@@ -1856,9 +1856,9 @@ namespace TELREBEX.Base.ViewModels.Operate
                         { Language.Get("Lang.Weight2"),"WEIGHT"},
                         { Language.Get("Lang.ForecastQuantity"),"QUANTITY"}
                     };
-                    DataTable td = Common.Utils.ExcelHelper.ExcelToTable(ofd.FileName, columns);
                     try
                     {
+                        DataTable td = Common.Utils.ExcelHelper.ExcelToTable(ofd.FileName, columns);
                         TemporarySKU?.Clear();
                         SkuDataTable?.Clear();
 

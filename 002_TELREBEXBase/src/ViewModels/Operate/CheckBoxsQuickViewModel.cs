@@ -145,9 +145,9 @@ namespace TELREBEX.Base.ViewModels.Operate
                      { Language.Get("Lang.SKU"), "SKU" },
                      { Language.Get("Lang.Quantity"), "Quantity" },
                 };
-                var dataTable = ExcelHelper.ExcelToTable(ofd.FileName, heads, "");
                 try
                 {
+                    var dataTable = ExcelHelper.ExcelToTable(ofd.FileName, heads, "");
                     string strError = "";
                     for (int r = 0; r < dataTable.Rows.Count; r++)
                     {

@@ -650,10 +650,10 @@ namespace TELREBEX.Base.ViewModels.Operate
                         {Data.Language.Get("Lang.RealWidth"), "RealWidth" },
                         {Data.Language.Get("Lang.RealHeight"), "RealHeight" }
                     };
-                    //得到excel转成的datatable
-                    DataTable ImportDataTable = ExcelHelper.ExcelToTable(dlg.FileName, headers, "");
                     try
                     {
+                        //得到excel转成的datatable
+                        DataTable ImportDataTable = ExcelHelper.ExcelToTable(dlg.FileName, headers, "");
                         //清空界面数据
                         ItemWeightData.Clear();
                         for (int i = 0; i < ImportDataTable.Rows.Count; i++)

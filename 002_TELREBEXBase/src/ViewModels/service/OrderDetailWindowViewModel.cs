@@ -1765,10 +1765,10 @@ namespace TELREBEX.Base.ViewModels.service
                     cellMap.Add(Language.Get("Lang.RealLength"), "RealLength");
                     cellMap.Add(Language.Get("Lang.RealWidth"), "RealWidth");
                     cellMap.Add(Language.Get("Lang.RealHeight"), "RealHeight");
-                    // 导入actualWeight
-                    DataTable table = Common.Utils.ExcelHelper.ExcelToTable(file.FileName, cellMap, "");
                     try
                     {
+                        // 导入actualWeight
+                        DataTable table = Common.Utils.ExcelHelper.ExcelToTable(file.FileName, cellMap, "");
                         var fieldList = new List<Dictionary<string, object>>();
                         for (int i = 0; i < table.Rows.Count; i++)
                         {

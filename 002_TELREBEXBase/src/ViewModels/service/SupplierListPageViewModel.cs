@@ -545,6 +545,8 @@ namespace TELREBEX.Base.ViewModels.service
                 DataTable = SaveData;
                 Visible = "Collapsed";
                 TotalCount = DataTable.Rows.Count;
+                TotalFee = Converter.Convert<decimal?>(DataTable.Compute("sum(total_amount)", "true").ToString());
+                TotalWeight = Converter.Convert<decimal?>(DataTable.Compute("sum(orderweight)", "true").ToString());
             }
             catch (Exception ex)
             {
@@ -836,10 +838,10 @@ namespace TELREBEX.Base.ViewModels.service
                 keyValuePairs.Add(Language.Get("Lang.Length"), "Length");
                 keyValuePairs.Add(Language.Get("Lang.Width"), "Width");
                 keyValuePairs.Add(Language.Get("Lang.Height"), "Height");
-                DataTable excelTable = ExcelHelper.ExcelToTable(file.FileName, keyValuePairs, "");
 
                 try
                 {
+                    DataTable excelTable = ExcelHelper.ExcelToTable(file.FileName, keyValuePairs, "");
                     var requestObject = new List<Dictionary<string, object>>();
 
                     for (int i = 0; i < excelTable.Rows.Count; i++)
